@@ -12,9 +12,9 @@ using System.Net.Sockets;
 using System.Globalization;
 using System.Text;
 
-public partial class trexLib
+public partial class lorvilioLib
 {
-    void AddCashTrans(trexLib.CashTrans CashTrans_)
+    void AddCashTrans(lorvilioLib.CashTrans CashTrans_)
     {
         ArrayList Parameters_ = new ArrayList();
         AddParams_(Parameters_, "COMPANYID", Companyid);
@@ -46,7 +46,7 @@ public partial class trexLib
         AddParams_(Parameters_, "CREDIT", CashTrans_.Credit);
     }
 
-    void AddExprevTrans(trexLib.ExprevTrans ExprevTrans_)
+    void AddExprevTrans(lorvilioLib.ExprevTrans ExprevTrans_)
     {
         ArrayList Parameters_ = new ArrayList();
         AddParams_(Parameters_, "COMPANYID", Companyid);
@@ -78,7 +78,7 @@ public partial class trexLib
         AddParams_(Parameters_, "CREDIT", ExprevTrans_.Credit);
     }
 
-    void AddCS(trexLib.CS CS_)
+    void AddCS(lorvilioLib.CS CS_)
     {
 
         ArrayList Parameters_ = new ArrayList();
@@ -112,7 +112,7 @@ public partial class trexLib
         InsertTable_(@"CS", Parameters_);
     }
 
-    void AddCSTrans(trexLib.CSTrans CSTrans_)
+    void AddCSTrans(lorvilioLib.CSTrans CSTrans_)
     {
 
         ArrayList Parameters_ = new ArrayList();
@@ -475,7 +475,7 @@ public partial class trexLib
     }
 
     public void SetCeLib()
-    {   trexLib lib=this;
+    {   lorvilioLib lib=this;
         CeLib.SrvLib = lib;
     }
 
@@ -483,6 +483,12 @@ public partial class trexLib
     {
         SetCeLib();
         return CeLib.CeConnectdb();
+    }
+
+    public void SQLSDFREPAIR()
+    {
+        SetCeLib();
+        CeLib.SQLSDFREPAIR();
     }
 
     public string CeConnectString()
@@ -511,7 +517,7 @@ public partial class trexLib
     public bool Connectdb()
     {
         try
-        {   trexLib lib=this;
+        {   lorvilioLib lib=this;
             CeLib.SrvLib = lib;
             SqlConnectionString = string.Format("Data Source={0};Initial Catalog={1};User Id={2};Password={3};Connection Timeout=30;Workstation ID={4}",
             ServerName, DatabaseName, Sqluser, Sqlpass, CihazAciklama);

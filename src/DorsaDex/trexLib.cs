@@ -9,7 +9,7 @@ using System.Web.Services.Protocols;
 using TrxControls;
 
 
-public partial class trexLib
+public partial class lorvilioLib
 {
     public bool SendDosyaWithParam(string VTableName, string Keyfield, bool PerakendeSatisProcCalistir)
     {

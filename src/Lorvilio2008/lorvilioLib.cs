@@ -4,16 +4,10 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 
-using In5lib;
-using trComm;
 using TrxControls;
-using trxPrint;
-using msxml;
 using System.Runtime.InteropServices;
 
 
-namespace SRLib
-{
     public partial class lorvilioLib
     {
 
@@ -867,4 +861,3 @@ namespace SRLib
         }
 
     }
-}

@@ -199,6 +199,21 @@ public partial class lorvilioLib
         public bool RunThread = false;
     }
 
+    public enum lorvilioEnumStatus
+    {
+        STATUS_WAITING = 2,
+    }
+
+    public enum lorvilioEnumStokHareketKaynak
+    {
+        PaketCikis = 3539,
+    }
+
+    public enum KartTipi
+    {
+        FifoMaliyet = 1,
+    }
+
     public enum HareketZamanlari
     {
         Devir,

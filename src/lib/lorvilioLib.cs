@@ -15,10 +15,9 @@ using System.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.Xml.XPath;
 using MelviVan;
-using MelviVan.ProxyBLCari;
 
 using System.Drawing.Imaging;
-using OpenNETCF.Net.NetworkInformation;
+using System.Net.NetworkInformation;
 
 using System.Drawing.Drawing2D;
 
@@ -127,9 +126,9 @@ public partial class lorvilioLib
         arMikBarBas.AddRange(MikBarBas.Split(','));
         arMikBarBol.AddRange(MiktarBolen.Split(','));
 
-        if (arMikBarBol.Count == 0) return lorvilioLib.StrToFloat("1000");
-        else if (arMikBarBol.Count == 1) return lorvilioLib.StrToFloat(arMikBarBol[0].ToString());
-        else return lorvilioLib.StrToFloat(arMikBarBol[arMikBarBas.IndexOf(MiktarBasla)].ToString());
+        if (arMikBarBol.Count == 0) return StrToFloat("1000");
+        else if (arMikBarBol.Count == 1) return StrToFloat(arMikBarBol[0].ToString());
+        else return StrToFloat(arMikBarBol[arMikBarBas.IndexOf(MiktarBasla)].ToString());
     }
 
     public void SetGridColumnView(DataGrid dg)
@@ -349,7 +348,7 @@ public partial class lorvilioLib
         {
             if (File.Exists(ProgramPath + "\\" + xmlfile))
             {
-                ds.ReadXml(ProgramPath + "\\" + xmlfile);
+                ds.ReadXml(new StringReader(File.ReadAllText(ProgramPath + "\\" + xmlfile)));
             }
             else
             {
@@ -411,7 +410,7 @@ public partial class lorvilioLib
         {
             if (File.Exists(ProgramPath + "\\" + xmlFile))
             {
-                ds.ReadXml(ProgramPath + "\\" + xmlFile);
+                ds.ReadXml(new StringReader(File.ReadAllText(ProgramPath + "\\" + xmlFile)));
             }
             else
             {

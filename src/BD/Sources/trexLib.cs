@@ -4,11 +4,9 @@ using System.Data;
 using System.Windows.Forms; 
 using System.Web.Services;
 using System.Web.Services.Protocols;
-using OpenNETCF.Net.NetworkInformation;  
 
 using System.Data.SqlClient;
-using trexOfflineLib;
-public partial class trexLib
+public partial class lorvilioLib
 {
     public void BankaHareketOlustur(DataRow dr, int VRoot, double Total)
     {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Data;
 using System.Data.SqlClient;
-using OpenNETCF.Net.NetworkInformation;
 using System.Collections;
 using System.IO;
 using System.Drawing.Text;
@@ -619,7 +618,7 @@ public partial class lorvilioLib
     public void KarsilikliAlanYaz(DataRow Source, DataRow Dest)
     {
         int i, j;
-        for (j = 0; j < Dest.Table.Columns.Count - 1; j++)
+        for (j = 0; j < Dest.Table.Columns.Count; j++)
         {
             string df = Dest.Table.Columns[j].ColumnName;
             if (Dest.Table.Columns[j].DataType.Name == "Int32") Dest[df] = 0;
@@ -633,10 +632,10 @@ public partial class lorvilioLib
             if (Dest.Table.Columns[j].DataType.Name == "String") Dest[df] = "";
         }
 
-        for (i = 0; i < Source.Table.Columns.Count - 1; i++)
+        for (i = 0; i < Source.Table.Columns.Count; i++)
         {
             string sf = Source.Table.Columns[i].ColumnName;
-            for (j = 0; j < Dest.Table.Columns.Count - 1; j++)
+            for (j = 0; j < Dest.Table.Columns.Count; j++)
                 if (Dest.Table.Columns[j].ColumnName == sf) Dest[sf] = Source[sf];
         }
     }

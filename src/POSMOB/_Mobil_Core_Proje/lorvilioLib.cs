@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Windows.Forms;
-using OpenNETCF.Net;
 
 public partial class lorvilioLib
 {

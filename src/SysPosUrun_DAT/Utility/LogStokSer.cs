@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Collections;
 
-namespace SysPosUrun
-{
     public partial class lorvilioLib
     {
         #region fonksiyonlar
@@ -395,4 +393,3 @@ namespace SysPosUrun
         }
         #endregion
     }
-}

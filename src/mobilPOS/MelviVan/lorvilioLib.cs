@@ -3,11 +3,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.IO;
-using OpenNETCF.Net.NetworkInformation;
 using System.Collections;
 using Microsoft.Win32;
-namespace PosClass
-{
     public partial class lorvilioLib
     {
    
@@ -697,4 +694,3 @@ namespace PosClass
         #endregion
 
     }
-}
