@@ -47,7 +47,11 @@ namespace System.Data.SqlServerCe
 
     public class SqlCeConnection : IDisposable
     {
-        static SqlCeConnection() { SqliteFunction.RegisterFunction(typeof(TSqlDateFunction)); }
+        static SqlCeConnection()
+        {
+            SqliteFunction.RegisterFunction(typeof(TSqlDateFunction));
+            SqliteFunction.RegisterFunction(typeof(TSqlNoCase));
+        }
 
         internal SqliteConnection Inner;
         internal SqlCeTransaction Pending;

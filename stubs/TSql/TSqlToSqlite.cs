@@ -193,6 +193,11 @@ namespace TSqlStandIn
                     k.Kind = TokKind.Sym;
                     t.RemoveRange(i + 1, 2);
                 }
+                else if (w == "MAX" && i > 1 && t[i - 1].Is("(") && Next(t, i + 1, ")") && (t[i - 2].Upper.EndsWith("CHAR") || t[i - 2].Upper.EndsWith("BINARY")))
+                {
+                    k.Kind = TokKind.Num;
+                    k.Text = "-1";
+                }
                 else if (w == "ISNULL" && Next(t, i + 1, "(")) k.Text = "IFNULL";
                 else if (w == "LEN" && Next(t, i + 1, "(")) k.Text = "LENGTH";
                 else if (w == "SUBSTRING" && Next(t, i + 1, "(")) k.Text = "SUBSTR";
@@ -334,7 +339,7 @@ namespace TSqlStandIn
                 {
                     int end = Next(t, i + 1, "(") ? Close(t, i + 1) : i;
                     if (!Next(t, end + 1, "COLLATE"))
-                        t.InsertRange(end + 1, new[] { new Tok(TokKind.Word, "COLLATE", true), new Tok(TokKind.Word, "NOCASE", true) });
+                        t.InsertRange(end + 1, new[] { new Tok(TokKind.Word, "COLLATE", true), new Tok(TokKind.Word, "TSQL_NOCASE", true) });
                 }
                 else if (t[i].Is("IDENTITY"))
                 {
@@ -384,6 +389,16 @@ namespace TSqlStandIn
             if (TSqlToSqlite.TryTurkishDate(s, out d) || DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
                 return d.ToString(TSqlToSqlite.DateFormat, CultureInfo.InvariantCulture);
             return v;
+        }
+    }
+
+    /// <summary>TSQL_NOCASE: text compared without case for every alphabet, as SQL Server's _CI_ collations do.</summary>
+    [SqliteFunction(Name = "TSQL_NOCASE", FuncType = FunctionType.Collation)]
+    public class TSqlNoCase : SqliteFunction
+    {
+        public override int Compare(string param1, string param2)
+        {
+            return string.Compare(param1, param2, CultureInfo.InvariantCulture, CompareOptions.IgnoreCase);
         }
     }
 }
