@@ -38,6 +38,20 @@ namespace TSqlStandIn
             "UPPER(CASE WHEN INSTR(P.TYPE, '(') > 0 THEN TRIM(SUBSTR(P.TYPE, 1, INSTR(P.TYPE, '(') - 1)) ELSE P.TYPE END) COLLATE NOCASE AS DATA_TYPE, " +
             "CASE WHEN INSTR(P.TYPE, '(') > 0 THEN CAST(SUBSTR(P.TYPE, INSTR(P.TYPE, '(') + 1) AS INTEGER) END AS CHARACTER_MAXIMUM_LENGTH, " +
             "CASE WHEN P.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE FROM MAIN.SQLITE_MASTER M, PRAGMA_TABLE_INFO(M.NAME) P WHERE M.TYPE = 'table' AND M.NAME NOT LIKE 'sqlite%'",
+            "CREATE TEMP VIEW IF NOT EXISTS SYSTYPES AS SELECT COLUMN1 COLLATE NOCASE AS NAME, COLUMN2 AS XTYPE, COLUMN2 AS XUSERTYPE FROM (VALUES ('nvarchar', 231), ('varchar', 167), ('nchar', 239), ('char', 175), ('int', 56), " +
+            "('bigint', 127), ('smallint', 52), ('tinyint', 48), ('bit', 104), ('float', 62), ('real', 59), ('decimal', 106), ('numeric', 108), ('money', 60), ('datetime', 61), ('smalldatetime', 58), " +
+            "('date', 40), ('varbinary', 165), ('image', 34), ('text', 35), ('ntext', 99), ('uniqueidentifier', 36))",
+            "CREATE TEMP VIEW IF NOT EXISTS SYSOBJECTS AS SELECT ROWID AS ID, NAME COLLATE NOCASE AS NAME, CASE TYPE WHEN 'table' THEN 'U' ELSE 'V' END AS XTYPE, '1900-01-01 00:00:00.000' AS CRDATE " +
+            "FROM MAIN.SQLITE_MASTER WHERE TYPE IN ('table', 'view') AND NAME NOT LIKE 'sqlite%'",
+            "CREATE TEMP VIEW IF NOT EXISTS SYS_TABLES AS SELECT ID AS OBJECT_ID, NAME, CRDATE AS CREATE_DATE, CRDATE AS MODIFY_DATE FROM SYSOBJECTS WHERE XTYPE = 'U'",
+            "CREATE TEMP VIEW IF NOT EXISTS SYSCOLUMNS AS SELECT O.ID AS ID, P.NAME COLLATE NOCASE AS NAME, P.CID + 1 AS COLID, IFNULL(T.XTYPE, 231) AS XTYPE, IFNULL(T.XTYPE, 231) AS XUSERTYPE, 0 AS COLSTAT, " +
+            "CASE WHEN P.TYPE LIKE '%(-1)' THEN -1 WHEN INSTR(P.TYPE, '(') > 0 THEN CAST(SUBSTR(P.TYPE, INSTR(P.TYPE, '(') + 1) AS INTEGER) * (CASE WHEN P.TYPE LIKE 'N%' THEN 2 ELSE 1 END) " +
+            "WHEN T.XTYPE IN (61, 62, 127, 60) THEN 8 WHEN T.XTYPE IN (56, 58, 59) THEN 4 WHEN T.XTYPE = 52 THEN 2 WHEN T.XTYPE IN (48, 104) THEN 1 ELSE 16 END AS LENGTH " +
+            "FROM SYSOBJECTS O, PRAGMA_TABLE_INFO(O.NAME) P LEFT OUTER JOIN SYSTYPES T ON T.NAME = TRIM(CASE WHEN INSTR(P.TYPE, '(') > 0 THEN SUBSTR(P.TYPE, 1, INSTR(P.TYPE, '(') - 1) ELSE P.TYPE END)",
+            "CREATE TEMP VIEW IF NOT EXISTS SYSINDEXES AS SELECT O.ID AS ID, L.SEQ + 1 AS INDID, L.NAME COLLATE NOCASE AS NAME, CASE WHEN L.\"unique\" THEN 2066 ELSE 0 END AS STATUS, 1 AS GROUPID " +
+            "FROM SYSOBJECTS O, PRAGMA_INDEX_LIST(O.NAME) L WHERE O.XTYPE = 'U' AND L.ORIGIN = 'c'",
+            "CREATE TEMP VIEW IF NOT EXISTS SYSINDEXKEYS AS SELECT X.ID AS ID, X.INDID AS INDID, C.COLID AS COLID, K.SEQNO + 1 AS KEYNO " +
+            "FROM SYSINDEXES X, PRAGMA_INDEX_INFO(X.NAME) K, SYSCOLUMNS C WHERE C.ID = X.ID AND C.NAME = K.NAME",
         };
 
         public static List<Tok> Tokenize(string sql)
@@ -187,9 +201,9 @@ namespace TSqlStandIn
                     t.RemoveRange(from, to - from + 1);
                     i = from - 1;
                 }
-                else if (w == "INFORMATION_SCHEMA" && Next(t, i + 1, "."))
+                else if ((w == "INFORMATION_SCHEMA" || w == "SYS") && Next(t, i + 1, "."))
                 {
-                    k.Text = "TEMP.INFORMATION_SCHEMA_" + t[i + 2].Upper;
+                    k.Text = "TEMP." + w + "_" + t[i + 2].Upper;
                     k.Kind = TokKind.Sym;
                     t.RemoveRange(i + 1, 2);
                 }
