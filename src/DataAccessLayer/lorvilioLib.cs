@@ -43,7 +43,7 @@ public partial class lorvilioLib
                     AddParams_(SqlParam, "CSID", GetTableMaxValue_(VDetayTableName, "CSID"));
 
                 }
-                if (panelDetayDosya.Rows[Indis][panelDetayDosya.Columns[s].ColumnName].ToString() != "")
+                if (panelDetayDosya.Rows[i][panelDetayDosya.Columns[s].ColumnName].ToString() != "")
                 {
                     if (VDetayTableName == "STOCKBARCODES" || VDetayTableName == "STOCKPRICE")
                     {

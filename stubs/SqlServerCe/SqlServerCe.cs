@@ -106,6 +106,7 @@ namespace System.Data.SqlServerCe
         public SqlCeTransaction BeginTransaction()
         {
             if (Inner == null) throw new InvalidOperationException("The connection is not open.");
+            if (Pending != null) return Pending;   // a transaction begun inside a pending one joins it
             Pending = new SqlCeTransaction(this, Inner.BeginTransaction());
             return Pending;
         }

@@ -483,7 +483,7 @@ namespace TSqlStandIn
 
         static int Number(string m)
         {
-            if (m.Contains("no such column")) return 207;
+            if (m.Contains("no such column") || m.Contains("has no column named")) return 207;
             if (m.Contains("no such table")) return 208;
             if (m.Contains("UNIQUE constraint")) return 2627;
             if (m.Contains("already exists")) return 2714;
@@ -497,6 +497,7 @@ namespace TSqlStandIn
             int nl = m.LastIndexOf('\n');
             if (nl >= 0) m = m.Substring(nl + 1);
             if (m.StartsWith("no such column: ")) return "Invalid column name '" + m.Substring(16) + "'.";
+            if (m.Contains(" has no column named ")) return "Invalid column name '" + m.Substring(m.IndexOf(" has no column named ") + 21) + "'.";
             if (m.StartsWith("no such table: ")) return "Invalid object name '" + m.Substring(15) + "'.";
             if (m.StartsWith("UNIQUE constraint failed")) return "Violation of UNIQUE KEY constraint. Cannot insert duplicate key (" + m.Substring(m.IndexOf(':') + 1).Trim() + ").";
             if (m.Contains("already exists")) return "There is already an object named " + m + " in the database.";

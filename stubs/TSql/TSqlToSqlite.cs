@@ -383,6 +383,7 @@ namespace TSqlStandIn
             int nl = m.LastIndexOf('\n');
             if (nl >= 0) m = m.Substring(nl + 1);
             if (m.StartsWith("no such column: ")) return "The column name is not valid. [ Node name (if any) = ,Column name = " + m.Substring(16) + " ]";
+            if (m.Contains(" has no column named ")) return "The column name is not valid. [ Node name (if any) = ,Column name = " + m.Substring(m.IndexOf(" has no column named ") + 21) + " ]";
             if (m.StartsWith("no such table: ")) return "The specified table does not exist. [ " + m.Substring(15) + " ]";
             if (m.StartsWith("UNIQUE constraint failed")) return "A duplicate value cannot be inserted into a unique index. [ " + m.Substring(m.IndexOf(':') + 1).Trim() + " ]";
             if (m.Contains("already exists")) return "The table already exists. [ " + m + " ]";

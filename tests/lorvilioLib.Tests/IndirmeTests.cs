@@ -154,9 +154,11 @@ public class IndirmeTests
         int adet = 0;
         string toplam = "";
         Assert.False(lib.AktarilmamisDataVarmi("INVOICE", ref adet, ref toplam));
-        lib.CeRunCommand("INSERT INTO INVOICE (COMPANYID, RECEIPTID, TOTAL) VALUES (-1, 1, 12.5)", null);
+        lib.CeRunCommand("INSERT INTO INVOICE (COMPANYID, RECEIPTID, TOTAL) VALUES (1, 1, 12.5)", null);
         Assert.True(lib.AktarilmamisDataVarmi("INVOICE", ref adet, ref toplam));
         Assert.Equal("1|12.5", adet + "|" + toplam);
+        lib.CeRunCommand("UPDATE INVOICE SET COMPANYID = -1", null);
+        Assert.False(lib.AktarilmamisDataVarmi("INVOICE", ref adet, ref toplam));
         lib.CeRunCommand("DELETE INVOICE", null);
 
         lib.dtShift = new DataTable();

@@ -586,7 +586,7 @@ public partial class lorvilioLib
         Adet = 0;
         toplam = "0";
         bool Aktarilmamis = false;
-        using (DataTable dt = CeGetDataTable("SELECT COUNT(*) AS SAYI,SUM(TOTAL) TOTAL FROM " + TabloAdi + " WHERE " + CompanyWhere() + " OR COMPANYID = -" + Companyid))
+        using (DataTable dt = CeGetDataTable("SELECT COUNT(*) AS SAYI,SUM(TOTAL) TOTAL FROM " + TabloAdi + " WHERE " + CompanyWhere()))
         {
             if (StrToInt(dt.Rows[0]["SAYI"].ToString()) > 0)
             {
@@ -597,7 +597,7 @@ public partial class lorvilioLib
         }
         if (TabloAdi == "ACTRECEIPT")
         {
-            using (DataTable dt = CeGetDataTable("SELECT COUNT(*) AS SAYI,SUM(TOTAL) TOTAL FROM  INVOICE WHERE " + CompanyWhere() + " AND PAYMENTTYPE=5001 AND CASHID>0 OR COMPANYID = -" + Companyid))
+            using (DataTable dt = CeGetDataTable("SELECT COUNT(*) AS SAYI,SUM(TOTAL) TOTAL FROM  INVOICE WHERE " + CompanyWhere() + " AND PAYMENTTYPE=5001 AND CASHID>0"))
             {
                 if (StrToInt(dt.Rows[0]["SAYI"].ToString()) > 0)
                 {

@@ -1713,6 +1713,7 @@ class lorvilioLibCe
             }
             SrvLib.ProgresBarStep("Stok Kartları Alınıyor.");
             KeyFields = new String[2] { "COMPANYID", "STOCKID" };
+            SqlParams.Clear();
             if (VStokBakiye)
                 SrvLib.AddParams_(SqlParams, "EDITDATE", SrvLib.StrToDateTime("01.01.1900"));
             else
