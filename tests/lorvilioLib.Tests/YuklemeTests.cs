@@ -92,6 +92,11 @@ public class YuklemeTests
 
         lib.EntegrasyonSendRecordToServer(ref gonderiliyor, false, true);
         Assert.Equal("2|", Satir(lib, "SELECT COUNT(*) FROM INVOICE"));
+
+        lib.CeRunCommand("INSERT INTO LABELPRINTHISTORY (ID, COMPANYID, STOCKID, BARCODE, QUANTITY) VALUES (9, 1, 10, '8690000000017', 4)", null);
+        Assert.True(lib.EvrakSendServer(new System.Windows.Forms.Form(), "LABELPRINTHISTORY", "Etiket"));
+        Assert.Equal("1,10,4,|", Satir(lib, "SELECT RECEIPTID, STOCKID, QUANTITY, ID FROM LABELPRINTHISTORY"));
+        Assert.Empty(lib.CeGetDataTable("SELECT * FROM LABELPRINTHISTORY").Rows);
         Assert.Equal("4|", Satir(lib, "SELECT COUNT(*) FROM ACTTRANS WHERE ACTID = 20"));
     }
 
