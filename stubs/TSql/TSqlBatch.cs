@@ -424,7 +424,7 @@ namespace TSqlStandIn
             {
                 if (k.Kind == TokKind.Param && k.Text.StartsWith("@@"))
                 {
-                    string v = k.Is("@@FETCH_STATUS") ? fetchStatus.ToString() : k.Is("@@ROWCOUNT") ? rowCount.ToString() : k.Is("@@TRANCOUNT") ? "0" : "NULL";
+                    string v = k.Upper == "@@FETCH_STATUS" ? fetchStatus.ToString() : k.Upper == "@@ROWCOUNT" ? rowCount.ToString() : k.Upper == "@@TRANCOUNT" ? "0" : "NULL";
                     bound.Add(new Tok(v.StartsWith("-") ? TokKind.Sym : TokKind.Num, v, k.Space));
                 }
                 else bound.Add(k);
