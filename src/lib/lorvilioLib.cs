@@ -621,8 +621,10 @@ public partial class lorvilioLib
             FRMSplash.BackColor = Renk;
             if (Msj == "")
                 Msj = "İşleminiz Yapılıyor. Lütfen Bekleyiniz...";
+            FRMSplash.Text = Msj;
             if (!FRMSplash.IsDisposed)
             {
+                FRMSplash.Parent = prnt;
                 FRMSplash.BringToFront();
                 FRMSplash.Show();
                 FRMSplash.Refresh();

@@ -87,6 +87,9 @@ public class SunucuBaglantiTests
         lib.ComboDoldur_(cb, "SELECT DEPOTID, DEPOTNAME FROM DEPOT", "DEPOTNAME", "DEPOTID");
         Assert.Equal(2, cb.Items.Count);
         Assert.Equal("Şube Depo", cb.GetItemText(cb.Items[0]));
+        TextBox kutu = new TextBox();
+        lib.AutoCompleteText_(kutu, "SELECT DEPOTNAME FROM DEPOT ORDER BY DEPOTID", "DEPOTNAME");
+        Assert.Equal("Şube Depo|Yedek", kutu.AutoCompleteCustomSource[0] + "|" + kutu.AutoCompleteCustomSource[1]);
     }
 
     [Fact]
