@@ -39,6 +39,8 @@ public class IndirmeTests
         lorvilioLib.EntegrasyonParamInfo p = new lorvilioLib.EntegrasyonParamInfo();
         p.VStokBakiye = p.VCariBakiye = p.VStokHareket = p.VCariHareket = p.VGenelTanimlar = true;
         p.hz = lorvilioLib.HareketZamanlari.BirAy;
+        p.ShowProgress = true;
+        p.prnt = new System.Windows.Forms.Form();
         return p;
     }
 
@@ -50,6 +52,7 @@ public class IndirmeTests
         if (rda) lib.XmlDegerYaz("SYSTEM.XML", "ISS", "Checked");
         Assert.True(lib.CeConnectdb());
         Assert.True(lib.EntegrasyonGetServerInfo(Secenekler()), Yardimci.Log(lib));
+        Assert.Equal("İşleminiz Yapılıyor|False|True", lib.FRMProgress.Text + "|" + lib.FRMProgress.Visible + "|" + (lib.FRMProgress.Parent is System.Windows.Forms.Form));
         return lib;
     }
 

@@ -93,6 +93,30 @@ public class SunucuBaglantiTests
     }
 
     [Fact]
+    public void SunucuVeriErisimi_DegerTurleriniKorur()
+    {
+        lorvilioLib lib = SunucuYardimci.Lib(sunucu, "TURLER");
+        lib.RunCommand_("CREATE TABLE TURLER (D DECIMAL(18,2), B BIT, R VARBINARY(MAX), N NVARCHAR(10), T NVARCHAR(MAX), G DATETIME)", null);
+        ArrayList p = new ArrayList();
+        lib.AddParams_(p, "D", 12.34m);
+        lib.AddParams_(p, "B", true);
+        lib.AddParams_(p, "R", new byte[] { 1, 2, 3 });
+        lib.AddParams_(p, "N", DBNull.Value);
+        lib.AddParams_(p, "T", new string('ş', 5000));
+        lib.AddParams_(p, "G", new DateTime(2024, 2, 29, 23, 59, 58));
+        lib.InsertTable_("TURLER", p);
+
+        DataRow r = lib.GetDataTable_("SELECT * FROM TURLER").Rows[0];
+        Assert.Equal(12.34, r["D"]);
+        Assert.Equal(true, r["B"]);
+        Assert.Equal(new byte[] { 1, 2, 3 }, r["R"]);
+        Assert.Equal(DBNull.Value, r["N"]);
+        Assert.Equal(5000, r["T"].ToString().Length);
+        Assert.Equal(new DateTime(2024, 2, 29, 23, 59, 58), r["G"]);
+        Assert.Single(lib.GetDataTableForParams_("SELECT * FROM TURLER WHERE G = @G AND B = @B", p).Rows);
+    }
+
+    [Fact]
     public void SunucuHatasi_MesajlaFirlatirVeLogaYazar()
     {
         lorvilioLib lib = SunucuYardimci.Lib(sunucu, "ERISIM");
