@@ -22,6 +22,9 @@ public class SunucuBaglantiTests
         Assert.Equal(2, lib.Cperiodid);
         Assert.Equal("TL", lib.SystemDoviz);
         Assert.True(lib.ServerBaglantisiVar());
+        Assert.Equal("127.0.0.1", lib.GetServerIP(lib.ServerName));
+        Assert.Equal("127.0.0.1", lib.GetServerIP("localhost\\SQLEXPRESS"));
+        Assert.True(lib.Ping("127.0.0.1"));
         Assert.True(lib.TabloVarmi("COMPANY"));
         Assert.False(lib.TabloVarmi("YOKTABLO"));
 
