@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using Xunit;
+
+// WinForms under Mono keeps one UI state for the process: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>A library as a caller sets it up: a fresh ProgramPath with SYSTEM.XML in it.</summary>
 public static class Yardimci
