@@ -50,7 +50,6 @@ namespace SqlServerStandIn
         readonly string dataFolder;
         int packetSize = 4096;
         SqliteConnection db;
-        TSqlBatch batch;
         long transaction;
         static long nextTransaction;
 
@@ -79,12 +78,12 @@ namespace SqlServerStandIn
                             case SqlBatch: Batch(message, w); break;
                             case Rpc: Procedure(message, w); break;
                             case TransactionManager: Transaction(message, w); break;
-                            case Attention: w.Done(0x0020, 0, false); break;
-                            default: w.Error(50000, "Unsupported TDS message " + type, 16); w.Done(0x0002, 0, false); break;
+                            case Attention: w.Done(0x0020); break;
+                            default: w.Error(50000, "Unsupported TDS message " + type, 16); w.Done(0x0002); break;
                         }
                     }
-                    catch (TSqlError e) { w.Error(e.Number, e.Message, 16); w.Done(0x0002, 0, false); }
-                    catch (SqliteException e) { w.Error(50000, TSqlBatch.ServerWording(e.Message), 16); w.Done(0x0002, 0, false); }
+                    catch (TSqlError e) { w.Error(e.Number, e.Message, 16); w.Done(0x0002); }
+                    catch (SqliteException e) { w.Error(50000, TSqlBatch.ServerWording(e.Message), 16); w.Done(0x0002); }
                     Send(w.ToArray());
                 }
             }
@@ -184,7 +183,7 @@ namespace SqlServerStandIn
             w.EnvChangeBytes(7, TdsWriter.Collation, new byte[0]);
             w.LoginAck();
             w.EnvChange(4, packetSize.ToString(CultureInfo.InvariantCulture), packetSize.ToString(CultureInfo.InvariantCulture));
-            w.Done(0, 0, false);
+            w.Done(0);
         }
 
         void Use(string database)
@@ -199,13 +198,8 @@ namespace SqlServerStandIn
             {
                 cmd.CommandText = "PRAGMA busy_timeout=30000";
                 cmd.ExecuteNonQuery();
-                foreach (string view in TSqlToSqlite.CatalogViews)
-                {
-                    cmd.CommandText = view;
-                    cmd.ExecuteNonQuery();
-                }
             }
-            batch = null;
+            TSqlToSqlite.CreateCatalogViews(db);
         }
 
         TSqlBatch NewBatch() { return new TSqlBatch(db, Procedures.All); }
@@ -224,7 +218,7 @@ namespace SqlServerStandIn
 
         void Results(List<TSqlResult> results, TdsWriter w, bool inProc)
         {
-            if (results.Count == 0) { if (!inProc) w.Done(0, 0, false); return; }
+            if (results.Count == 0) { if (!inProc) w.Done(0); return; }
             for (int i = 0; i < results.Count; i++)
             {
                 var r = results[i];
@@ -233,8 +227,8 @@ namespace SqlServerStandIn
                 bool counted = r.IsQuery || r.Command == "INSERT" || r.Command == "UPDATE" || r.Command == "DELETE";
                 ushort status = (ushort)((more ? 0x0001 : 0) | (counted ? 0x0010 : 0));
                 ushort command = (ushort)(r.IsQuery ? 0xC1 : r.Command == "INSERT" ? 0xC3 : r.Command == "DELETE" ? 0xC4 : r.Command == "UPDATE" ? 0xC5 : 0xC6);
-                if (inProc) w.DoneInProc(status, command, counted ? (r.IsQuery ? r.Rows.Count : r.RowCount) : 0);
-                else w.Done(status, command, counted ? (r.IsQuery ? r.Rows.Count : r.RowCount) : 0, false);
+                long rows = counted ? (r.IsQuery ? r.Rows.Count : r.RowCount) : 0;
+                w.Done(status, rows, command, inProc ? TdsWriter.DoneInProcToken : TdsWriter.DoneToken);
             }
         }
 
@@ -259,7 +253,7 @@ namespace SqlServerStandIn
             for (int i = 2; i < values.Count; i++) parameters[values[i].Key] = values[i].Value;
             Results(NewBatch().Run(Convert.ToString(values[0].Value), parameters), w, true);
             w.ReturnStatus(0);
-            w.DoneProc(0, 0);
+            w.Done(0, 0, 0xC1, TdsWriter.DoneProcToken);
         }
 
         void Transaction(byte[] m, TdsWriter w)
@@ -284,7 +278,7 @@ namespace SqlServerStandIn
                     transaction = 0;
                 }
             }
-            w.Done(0, 0, false);
+            w.Done(0);
         }
     }
 
@@ -440,25 +434,16 @@ namespace SqlServerStandIn
             }));
         }
 
-        public void Done(ushort status, long rows, bool proc) { Done(status, 0xC1, rows, proc); }
+        public const byte DoneToken = 0xFD, DoneProcToken = 0xFE, DoneInProcToken = 0xFF;
 
-        public void Done(ushort status, ushort command, long rows, bool proc)
+        /// <summary>DONE, DONEPROC or DONEINPROC: status, current command (0xC1 SELECT) and row count.</summary>
+        public void Done(ushort status, long rows = 0, ushort command = 0xC1, byte token = DoneToken)
         {
-            Byte(proc ? (byte)0xFE : (byte)0xFD);
+            Byte(token);
             UShort(status);
             UShort(command);
             Bytes(BitConverter.GetBytes(rows));
         }
-
-        public void DoneInProc(ushort status, ushort command, long rows)
-        {
-            Byte(0xFF);
-            UShort(status);
-            UShort(command);
-            Bytes(BitConverter.GetBytes(rows));
-        }
-
-        public void DoneProc(ushort status, long rows) { Done(status, rows, true); }
 
         public void ReturnStatus(int value) { Byte(0x79); Int(value); }
 

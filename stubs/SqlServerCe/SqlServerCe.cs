@@ -78,12 +78,7 @@ namespace System.Data.SqlServerCe
         {
             var c = new SqliteConnection("Data Source=" + path);
             c.Open();
-            using (var cmd = c.CreateCommand())
-                foreach (string view in TSqlToSqlite.CatalogViews)
-                {
-                    cmd.CommandText = view;
-                    cmd.ExecuteNonQuery();
-                }
+            TSqlToSqlite.CreateCatalogViews(c);
             return c;
         }
 

@@ -54,6 +54,17 @@ namespace TSqlStandIn
             "FROM SYSINDEXES X, PRAGMA_INDEX_INFO(X.NAME) K, SYSCOLUMNS C WHERE C.ID = X.ID AND C.NAME = K.NAME",
         };
 
+        /// <summary>Creates the catalog views on a newly opened connection.</summary>
+        public static void CreateCatalogViews(SqliteConnection c)
+        {
+            using (var cmd = c.CreateCommand())
+                foreach (string view in CatalogViews)
+                {
+                    cmd.CommandText = view;
+                    cmd.ExecuteNonQuery();
+                }
+        }
+
         public static List<Tok> Tokenize(string sql)
         {
             var list = new List<Tok>();
