@@ -71,22 +71,28 @@ public class IndirmeTests
         return s;
     }
 
+    // The rows every way of downloading leaves in the local database.
+    static void YerelKayitlar(lorvilioLib lib)
+    {
+        Assert.Equal("10|Çay 1 kg|8|11|Peynir|1|", Satir(lib.CeGetDataTable("SELECT * FROM STOCK ORDER BY STOCKID"), "STOCKID,STOCKNAME,VATSALES"));
+        Assert.Equal("8690000000017|2700011|", Satir(lib.CeGetDataTable("SELECT * FROM STOCKBARCODES ORDER BY STOCKID"), "BARCODE"));
+        Assert.Equal("C20|Bakkal Ali|B|", Satir(lib.CeGetDataTable("SELECT * FROM ACT"), "ACTNO,ACTNAME,REMTYPENAME"));
+        Assert.Equal("DEVİR|10|3|", Satir(lib.CeGetDataTable("SELECT * FROM STOCKTRANS"), "DESCRIPTION,QENTRY,QEXIT"));
+    }
+
     [Fact]
     public void EntegrasyonGetServerInfo_SunucuKayitlariniYereleAlir()
     {
         lorvilioLib lib = Indir(false);
 
-        Assert.Equal("10|Çay 1 kg|8|11|Peynir|1|", Satir(lib.CeGetDataTable("SELECT * FROM STOCK ORDER BY STOCKID"), "STOCKID,STOCKNAME,VATSALES"));
-        Assert.Equal("8690000000017|2700011|", Satir(lib.CeGetDataTable("SELECT * FROM STOCKBARCODES ORDER BY STOCKID"), "BARCODE"));
+        YerelKayitlar(lib);
         Assert.Equal("45.5|", Satir(lib.CeGetDataTable("SELECT * FROM STOCKPRICE"), "PRICE"));
-        Assert.Equal("C20|Bakkal Ali|B|", Satir(lib.CeGetDataTable("SELECT * FROM ACT"), "ACTNO,ACTNAME,REMTYPENAME"));
         Assert.Equal("Ayşe|", Satir(lib.CeGetDataTable("SELECT * FROM EMPLOYEE"), "EMPLOYEENAME"));
         Assert.Equal("2|", Satir(lib.CeGetDataTable("SELECT * FROM COMPANY WHERE PARENTID = 1"), "COMPANYID"));
         Assert.Equal("A0001|", Satir(lib.CeGetDataTable("SELECT * FROM DOCUMENTTYPE"), "RECEIPTNO"));
         DataTable kur = lib.CeGetDataTable("SELECT * FROM GLBCURRTRANS");
         Assert.Single(kur.Rows);
         Assert.Equal(new DateTime(2024, 3, 5), kur.Rows[0]["CURRDATE"]);
-        Assert.Equal("DEVİR|10|3|", Satir(lib.CeGetDataTable("SELECT * FROM STOCKTRANS"), "DESCRIPTION,QENTRY,QEXIT"));
         Assert.Equal("DEVİR|100|40|", Satir(lib.CeGetDataTable("SELECT * FROM ACTTRANS"), "DESCRIPTION,DEBIT,CREDIT"));
 
         lib.RunCommand_("UPDATE STOCK SET STOCKNAME = 'Çay 2 kg', EDITDATE = GETDATE() WHERE STOCKID = 10", null);
@@ -98,12 +104,7 @@ public class IndirmeTests
     [Fact]
     public void EntegrasyonGetServerInfo_RdaIleAyniKayitlariAlir()
     {
-        lorvilioLib lib = Indir(true);
-
-        Assert.Equal("10|Çay 1 kg|8|11|Peynir|1|", Satir(lib.CeGetDataTable("SELECT * FROM STOCK ORDER BY STOCKID"), "STOCKID,STOCKNAME,VATSALES"));
-        Assert.Equal("8690000000017|2700011|", Satir(lib.CeGetDataTable("SELECT * FROM STOCKBARCODES ORDER BY STOCKID"), "BARCODE"));
-        Assert.Equal("C20|Bakkal Ali|B|", Satir(lib.CeGetDataTable("SELECT * FROM ACT"), "ACTNO,ACTNAME,REMTYPENAME"));
-        Assert.Equal("DEVİR|10|3|", Satir(lib.CeGetDataTable("SELECT * FROM STOCKTRANS"), "DESCRIPTION,QENTRY,QEXIT"));
+        YerelKayitlar(Indir(true));
     }
 
     [Fact]
