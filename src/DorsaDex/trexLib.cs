@@ -430,7 +430,8 @@ public partial class lorvilioLib
             tsColumn.Width = Genislik;//Sütunun Grid üzerindeki Eni
             tsColumn.NullText = "";//Sutunda boş değer bulununca gösterilen değer.
             tsColumn.HeaderText = Baslik;//Sütunun Grid üzerindeki Adı
-			    if(KolonAdi.IndexOf("INSERDATE")>-1)
+            tsColumn.Alignment = Align;
+			    if(KolonAdi.IndexOf("INSERTDATE")>-1)
                 tsColumn.Format = "dd.MM.yyyy HH:mm";
             if(KolonAdi.IndexOf("QUANTITY")>-1)
                 tsColumn.Format = "##0.000";

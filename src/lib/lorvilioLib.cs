@@ -616,7 +616,10 @@ public partial class lorvilioLib
         {
 
             if (FRMSplash.IsDisposed)
+            {
+                FRMSplash = new TrxControls.trxSplash();
                 ScaleControl(FRMSplash);
+            }
 
             FRMSplash.BackColor = Renk;
             if (Msj == "")

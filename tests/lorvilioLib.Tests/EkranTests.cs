@@ -79,6 +79,10 @@ public class EkranTests
         Assert.Equal("Seç|40|Center|-Boş-", secim.HeaderText + "|" + secim.Width + "|" + secim.Alignment + "|" + secim.NullText);
         Assert.IsType<TrxControls.trxDataGridCheckBoxColumn>(ts.GridColumnStyles[1]);
         Assert.IsType<DataGridTextBoxColumn>(ts.GridColumnStyles[2]);
+        DataGridTableStyle ts2 = new DataGridTableStyle();
+        lib.KolonOlustur(ts2, "INSERTDATE", 90, "Tarih", HorizontalAlignment.Right);
+        DataGridTextBoxColumn tarih = (DataGridTextBoxColumn)ts2.GridColumnStyles[0];
+        Assert.Equal("dd.MM.yyyy HH:mm|Right", tarih.Format + "|" + tarih.Alignment);
 
         dg.CurrentCell = new DataGridCell(1, 0);
         Application.DoEvents();
@@ -121,6 +125,12 @@ public class EkranTests
         lib.HideMesaj(form, true);
         Assert.Equal("İşleminiz Yapılıyor|False", lib.FRMSplash.Text + "|" + lib.FRMSplash.Visible);
         form.Close();
+
+        Form form2 = new Form();
+        form2.Show();
+        lib.ShowMesaj(form2, "Gönderiliyor", Color.Blue);
+        Assert.Equal("Gönderiliyor|True", lib.FRMSplash.Text + "|" + (lib.FRMSplash.Visible && lib.FRMSplash.Parent == form2));
+        form2.Close();
     }
 
     [Fact]

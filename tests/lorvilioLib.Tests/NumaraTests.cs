@@ -48,6 +48,10 @@ public class NumaraTests
 
         Assert.Equal("F0501", lib.GetTableMaxNo("INVOICE", "RECEIPTNO", ""));
         Assert.Equal("F101", lib.GetTableMaxNo("INVOICE", "RECEIPTNO", "COMPANYID = 1"));
+
+        lib.CeRunCommand("CREATE TABLE SHIPMENT (DOCUMENTNO NVARCHAR(20))", null);
+        lib.CeRunCommand("INSERT INTO SHIPMENT VALUES ('D-0009')", null);
+        Assert.Equal("D-0010", lib.GetTableMaxNo("SHIPMENT", "DOCUMENTNO", ""));
     }
 
     [Fact]

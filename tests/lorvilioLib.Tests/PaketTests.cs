@@ -161,14 +161,15 @@ public class PaketTests
     public void PaketIrsaliyeVeFatura_SevkedilenPaketlerdenOlusur()
     {
         lorvilioLib lib = Kur("IRSALIYE");
+        lib.RunCommand_("UPDATE ORDERSITEM SET DISCOUNTTOTAL = 3 WHERE ITEMNO = 1", null);
         string no = "";
         int sevk = Sevket(lib, Paketle(lib, ref no));
 
         int irsaliye = lib.PaketIrsaliyeOlustur(Paketler(1), sevk, 20, 0, 1, SeciliSiparis());
 
         Assert.Equal(1, irsaliye);
-        Assert.Equal("IR002,102,20,70,8.6,78.6|", Sorgu(lib, "SELECT RECEIPTNO, TRANSTYPE, ACTID, PRODUCTSUM, VATSUM, TOTAL FROM DELIVERY"));
-        Assert.Equal("1,10,3,30,5.4,70,1|2,11,2,40,3.2,70,2|", Sorgu(lib, "SELECT ITEMNO, STOCKID, QUANTITY, TOTAL, VATTOTAL, GLBALERTID, EDITUSERID FROM DELIVERYITEM ORDER BY ITEMNO"));
+        Assert.Equal("IR002,102,20,70,8.06,75.06|", Sorgu(lib, "SELECT RECEIPTNO, TRANSTYPE, ACTID, PRODUCTSUM, VATSUM, TOTAL FROM DELIVERY"));
+        Assert.Equal("1,10,3,30,3,27,9,4.86,70,1|2,11,2,40,0,40,20,3.2,70,2|", Sorgu(lib, "SELECT ITEMNO, STOCKID, QUANTITY, TOTAL, DISCOUNTTOTAL, NETTOTAL, NETPRICE, VATTOTAL, GLBALERTID, EDITUSERID FROM DELIVERYITEM ORDER BY ITEMNO"));
         Assert.Equal("1,3,3|2,2,2|", Sorgu(lib, "SELECT ITEMNO, STATUS, DQUANTITY FROM ORDERSITEM ORDER BY ITEMNO"));
         Assert.Equal("2|", Sorgu(lib, "SELECT STATUS FROM ORDERS"));
         Assert.Equal("1,1,102,3|2,2,102,2|", Sorgu(lib, "SELECT ITEMNO, TRANSITEMNO, ROOT, QUANTITY FROM PDELIVERYTRANS ORDER BY ITEMNO"));

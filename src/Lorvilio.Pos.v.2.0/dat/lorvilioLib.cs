@@ -509,7 +509,7 @@ public partial class lorvilioLib
             if (WhereString == "")
             {
                 SQL = "SELECT MAX(" + fieldname + ") MAXFIELD  FROM " + tblname + " (NOLOCK) ";
-                SQL = SQL + " WHERE LEN(RECEIPTNO) = (SELECT MAX(LEN(RECEIPTNO)) FROM " + tblname + " (NOLOCK) )";
+                SQL = SQL + " WHERE LEN(" + fieldname + ") = (SELECT MAX(LEN(" + fieldname + ")) FROM " + tblname + " (NOLOCK) )";
             }
             else
             {

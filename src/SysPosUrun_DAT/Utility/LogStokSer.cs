@@ -162,11 +162,11 @@ using System.Collections;
                                 AddParams_(p, "CURRPRICE", drOrders["CURRPRICE"]);
                                 AddParams_(p, "CURRTOTAL", quantity * StrToFloat(drOrders["CURRPRICE"].ToString()));
                                 AddParams_(p, "DISCOUNTTOTAL", StrToFloat(drOrders["DISCOUNTTOTAL"].ToString()) / StrToFloat(drOrders["QUANTITY"].ToString()) * quantity);
-                                AddParams_(p, "NETTOTAL", quantity * StrToFloat(drOrders["CURRPRICE"].ToString()) - (StrToFloat(drOrders["DISCOUNTTOTAL"].ToString()) / StrToFloat(drOrders["QUANTITY"].ToString())));
+                                AddParams_(p, "NETTOTAL", quantity * (StrToFloat(drOrders["CURRPRICE"].ToString()) - (StrToFloat(drOrders["DISCOUNTTOTAL"].ToString()) / StrToFloat(drOrders["QUANTITY"].ToString()))));
                                 if (quantity == 0)
                                     AddParams_(p, "NETPRICE", 0);
                                 else
-                                    AddParams_(p, "NETPRICE", (quantity * StrToFloat(drOrders["CURRPRICE"].ToString()) - (StrToFloat(drOrders["DISCOUNTTOTAL"].ToString()) / StrToFloat(drOrders["QUANTITY"].ToString()))) / quantity);
+                                    AddParams_(p, "NETPRICE", (quantity * (StrToFloat(drOrders["CURRPRICE"].ToString()) - (StrToFloat(drOrders["DISCOUNTTOTAL"].ToString()) / StrToFloat(drOrders["QUANTITY"].ToString())))) / quantity);
                                 AddParams_(p, "VATTOTAL", quantity * (StrToFloat(drOrders["CURRPRICE"].ToString()) - (StrToFloat(drOrders["DISCOUNTTOTAL"].ToString()) / StrToFloat(drOrders["QUANTITY"].ToString()))) * StrToFloat(drOrders["VAT"].ToString()) / 100);
                                 AddParams_(p, "DISCOUNT1", drOrders["DISCOUNT1"]);
                                 AddParams_(p, "DISCOUNT2", drOrders["DISCOUNT2"]);
