@@ -60,34 +60,34 @@ public partial class lorvilioLib
                             {
                                 
                                 String Barkodlar = "'-1'";
+                                String BarkodParamlari = "'-1'";
                                 String Barkod = "";
                                 String RefStok= panelDetayDosya.Rows[i]["STOCKID"].ToString();
+                                ArrayList BarkodParam = new ArrayList();
                                
                                 for (int p = 0; p < dsTemp.Rows.Count; p++)
                                     if (dsTemp.Rows[p]["BARCODE"].ToString() != "")
                                     {
                                         Barkod = dsTemp.Rows[p]["BARCODE"].ToString();
-                                        Barkodlar = "'" + Barkod + "'";
+                                        Barkodlar = (Barkodlar == "'-1'" ? "" : Barkodlar + ",") + "'" + TirnakKacir(Barkod) + "'";
+                                        BarkodParamlari += ",@BARCODE" + p;
+                                        AddParams_(BarkodParam, "BARCODE" + p, Barkod);
                                     }
 
                                
                                 if (Barkodlar!="'-1'")
                                 {
-                                    ArrayList BarkodParam = new ArrayList();
-                                    AddParams_(BarkodParam, "BARCODE", Barkod);
-                                    dsTemp = GetDataTableForParams_("SELECT STOCKID FROM STOCKBARCODES WHERE COMPANYID = " + Companyid + " AND BARCODE IN (@BARCODE)", BarkodParam);
+                                    dsTemp = GetDataTableForParams_("SELECT STOCKID FROM STOCKBARCODES WHERE COMPANYID = " + Companyid + " AND BARCODE IN (" + BarkodParamlari + ")", BarkodParam);
                                     if (dsTemp.Rows.Count == 0)
                                     {
-                                        BarkodParam = new ArrayList();
-                                        AddParams_(BarkodParam, "BARCODE", Barkod);
-                                        dsTemp = GetDataTableForParams_("SELECT STOCKID FROM STOCK WHERE COMPANYID = " + Companyid + " AND STOCKNO IN (@BARCODE)", BarkodParam);
+                                        dsTemp = GetDataTableForParams_("SELECT STOCKID FROM STOCK WHERE COMPANYID = " + Companyid + " AND STOCKNO IN (" + BarkodParamlari + ")", BarkodParam);
                                     }
 
                                     if (dsTemp.Rows.Count > 0)
                                         panelDetayDosya.Rows[i]["STOCKID"] = dsTemp.Rows[0]["STOCKID"].ToString();
                                     else
                                     {
-                                        CeLib.CeRunCommand(" DELETE STOCKBARCODES WHERE COMPANYID = " + Companyid + " AND STOCKID = " + panelDetayDosya.Rows[i]["STOCKID"].ToString() + " AND BARCODE =" + Barkodlar, null);
+                                        CeLib.CeRunCommand(" DELETE STOCKBARCODES WHERE COMPANYID = " + Companyid + " AND STOCKID = " + panelDetayDosya.Rows[i]["STOCKID"].ToString() + " AND BARCODE IN (" + Barkodlar + ")", null);
                                         panelDetayDosya.Rows[i]["STOCKID"] = "0";//stockid bulunmadığından(sunucuda barkod değişmiştir) sıfır yaptık
 
                                         //Barkod kaydedilirken description alanına Barkodlarda tapmadı yazıyorum
@@ -129,7 +129,7 @@ public partial class lorvilioLib
                 }
             }
             if (BarcodeTekrarVar)
-                return;
+                continue;
 
             AddParams_(SqlParam, Keyfield, VRootId);
 
@@ -279,6 +279,10 @@ public partial class lorvilioLib
                             ST.Price = SatirToplam / ST.QEntry;
                         else
                             ST.Price = 0;
+                        ST.CurrPrice = ST.Price;
+                        ST.Debit = ST.QEntry * ST.Price;
+                        ST.Credit = 0;
+                        ST.CurrTotal = ST.Debit + ST.Credit;
                         ST.TransType = 3546;
                         AddStockTrans(ST);
                     }

@@ -41,11 +41,6 @@ public partial class lorvilioLib
             else if (VTableName == "INVOICE")
             {
                 panelBaslikDosya = CeLib.CeGetDataTable("SELECT * FROM " + VTableName + " WHERE COMPANYID = " + Companyid + " AND STATUS <> 5");
-                if (KayıtVarmi(panelBaslikDosya))
-                {
-                    if (panelBaslikDosya.Rows[0]["STATUS"].ToString() == "4")//Perakende Satış
-                        PerakendeSatisProcCalistir = true;
-                }
             }
             else if (VTableName == "EMPLOYEELOGINOUT")
                 panelBaslikDosya = CeLib.CeGetDataTable("SELECT * FROM " + VTableName + " WHERE COMPANYID = " + Companyid + " AND ENDDATE IS NOT NULL");
@@ -54,6 +49,7 @@ public partial class lorvilioLib
             SetProgresBar(0, panelBaslikDosya.Rows.Count);
             int VRootType = 0;
             int yenikayit = 0;
+            bool PerakendeSatisParam = PerakendeSatisProcCalistir;
             SetNullFields(ref panelBaslikDosya);
             if (panelBaslikDosya.Rows.Count > 0)
                 WriteLog("Kayıt Sayısı :" + panelBaslikDosya.Rows.Count.ToString() + " | SELECT * FROM " + VTableName + " WHERE COMPANYID = " + Companyid);
@@ -74,6 +70,8 @@ public partial class lorvilioLib
                 }
                 ProgresBarStepRecord((p + 1) + " / " + panelBaslikDosya.Rows.Count);
                 Application.DoEvents();
+                if (VTableName == "INVOICE")
+                    PerakendeSatisProcCalistir = PerakendeSatisParam || panelBaslikDosya.Rows[p]["STATUS"].ToString() == "4";//Perakende Satış
                 if (VTableName == "STOCK")
                 {
                     dsTemp = GetDataTable_("SELECT STOCKID FROM STOCKBARCODES  WHERE COMPANYID = " + Companyid + " AND BARCODE = '" + panelBaslikDosya.Rows[p]["STOCKNO"].ToString().Replace("'", "''") + "'");
@@ -120,6 +118,7 @@ public partial class lorvilioLib
                         }
                     }
                     yenikayit = GetTableMaxValue_(VTableName, Keyfield);
+                    CeBeginTransaction();
                     if (VTableName == "NOTES")
                     {
                         CeRunCommand("UPDATE ACT SET NOTEID = " + yenikayit + " WHERE NOTEID = " + eskiKeyfield, null);

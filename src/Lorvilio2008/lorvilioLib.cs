@@ -818,7 +818,7 @@ using System.Runtime.InteropServices;
             csTrans.CurrCode = dr["CURRCODE"].ToString();
             csTrans.CurrCodeTrans = csTrans.CurrCode;
             csTrans.CurrDate = StrToDateTime(dr["CURRDATE"].ToString());
-            csTrans.CurrExc = StrToInt(dr["CURREXC"].ToString());
+            csTrans.CurrExc = StrToFloat(dr["CURREXC"].ToString());
             csTrans.LastPos = 1500;
             AddCSTrans(csTrans);
 

@@ -101,7 +101,8 @@ public partial class lorvilioLib
         Param.ParameterName = "@" + ParameterName;
         Param.SqlDbType = VDbType;
         Param.Value = Value;
-        SqlParams.Add(Param);
+        if (!SqlParams.Contains(Param))
+            SqlParams.Add(Param);
     }
     public void AddParameterValue(String ParameterName, object Value, ArrayList SqlParams)
     {
@@ -495,6 +496,7 @@ public partial class lorvilioLib
             for (int j = 0; j < panelBaslikDosya.Rows.Count; j++)
             {
                 BeginTransaction();
+                SqlParams.Clear();
                 for (int i = 0; i < panelBaslikDosya.Columns.Count; i++)
                     if (panelBaslikDosya.Rows[j][panelBaslikDosya.Columns[i].ColumnName].ToString() != "")
                         if (VTableName == "LABELPRINTHISTORY" && panelBaslikDosya.Columns[i].ColumnName == "ID")
@@ -579,7 +581,7 @@ public partial class lorvilioLib
         if (dsTemp == null) return null;
 
         if (dsTemp.Rows.Count == 0)
-            if (VBarkod.Length > 5)
+            if (VBarkod.Length > 6)
                 if (MikBarBas.IndexOf(VBarkod.Substring(0, 2)) != -1)
                 {
                     VBarkod = VBarkod.Substring(0, 7);

@@ -120,6 +120,22 @@ public class LogVeCihazTests
         lib.LogDosyalariniDuzenle("ini");
         Assert.Contains("ikinci satır", File.ReadAllText(lib.ProgramPath + "LogFiles\\LogFile2.ini"));
         Assert.Contains("üçüncü", File.ReadAllText(lib.ProgramPath + "LogFiles\\LogFile1.ini"));
+
+        File.WriteAllText(lib.ProgramPath + "LogFile.txt", "a");
+        lib.LogDosyalariniDuzenle("txt");
+        File.WriteAllText(lib.ProgramPath + "LogFile.txt", "b");
+        lib.LogDosyalariniDuzenle("txt");
+        Assert.Equal("a|b", File.ReadAllText(lib.ProgramPath + "LogFiles\\LogFile2.txt") + "|" + File.ReadAllText(lib.ProgramPath + "LogFiles\\LogFile1.txt"));
+
+        // twenty numbered logs: the oldest goes, the rest shift up (on Windows both names below are one file)
+        for (int i = 1; i <= 20; i++)
+        {
+            File.WriteAllText(Path.Combine(lib.ProgramPath + "LogFiles", "LogFiles" + i + ".log"), "");
+            File.WriteAllText(lib.ProgramPath + "LogFiles\\LogFiles" + i + ".log", i.ToString());
+        }
+        Assert.Equal("LogFiles1.log", lib.LogDosyasiAl("log"));
+        Assert.Equal("19", File.ReadAllText(lib.ProgramPath + "LogFiles\\LogFiles20.log"));
+        Assert.False(File.Exists(lib.ProgramPath + "LogFiles\\LogFiles1.log"));
     }
 
     [Fact]

@@ -178,6 +178,13 @@ public class EkranTests
         lib.ScaleAll(kap, new Size(200, 200));
         Assert.Equal(new Rectangle(20, 20, 40, 40), dugme.Bounds);
         Assert.Equal(new Size(200, 200), kap.Size);
+        Panel ic = new Panel();
+        ic.Bounds = new Rectangle(0, 0, 50, 50);
+        Button icDugme = new Button();
+        icDugme.Bounds = new Rectangle(5, 5, 10, 10);
+        ic.Controls.Add(icDugme);
+        lib.ScaleControl(ic, 480, 640);
+        Assert.Equal(new Rectangle(10, 10, 20, 20), icDugme.Bounds);
 
         lib.SetActiveKontrol(kutu);
         Assert.Same(kutu, lib.MainBSN._ActiveControl);

@@ -107,11 +107,13 @@ public class FiyatTests
 
         lib.KarmaKoliEntegrasyon(101, 9);
 
-        DataTable dt = lib.GetDataTable_("SELECT STOCKID, TRANSTYPE, QENTRY, QEXIT, PRICE, TOTAL, DESCRIPTION FROM STOCKTRANS WHERE ROOT = 101 AND ROOTID = 9 ORDER BY TRANSTYPE");
+        DataTable dt = lib.GetDataTable_("SELECT STOCKID, TRANSTYPE, QENTRY, QEXIT, PRICE, TOTAL, CURRPRICE, CURRTOTAL, DESCRIPTION FROM STOCKTRANS WHERE ROOT = 101 AND ROOTID = 9 ORDER BY TRANSTYPE");
         Assert.Equal(2, dt.Rows.Count);
         Assert.Equal("10|3540|0|6|Çay", dt.Rows[0]["STOCKID"] + "|" + dt.Rows[0]["TRANSTYPE"] + "|" + dt.Rows[0]["QENTRY"] + "|" + dt.Rows[0]["QEXIT"] + "|" + dt.Rows[0]["DESCRIPTION"]);
         Assert.Equal(85.0 / 15, (double)dt.Rows[0]["PRICE"], 6);
         Assert.Equal("30|3546|3|0|Çay kolisi", dt.Rows[1]["STOCKID"] + "|" + dt.Rows[1]["TRANSTYPE"] + "|" + dt.Rows[1]["QENTRY"] + "|" + dt.Rows[1]["QEXIT"] + "|" + dt.Rows[1]["DESCRIPTION"]);
         Assert.Equal(85.0 / 15 * 6, (double)dt.Rows[1]["TOTAL"], 6);
+        Assert.Equal(85.0 / 15 * 2, (double)dt.Rows[1]["CURRPRICE"], 6);
+        Assert.Equal(85.0 / 15 * 6, (double)dt.Rows[1]["CURRTOTAL"], 6);
     }
 }

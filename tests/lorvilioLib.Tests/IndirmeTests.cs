@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
@@ -104,7 +105,15 @@ public class IndirmeTests
     [Fact]
     public void EntegrasyonGetServerInfo_RdaIleAyniKayitlariAlir()
     {
-        YerelKayitlar(Indir(true));
+        lorvilioLib lib = Indir(true);
+        YerelKayitlar(lib);
+
+        // a pull that the server refuses is reported as the table not taken
+        Directory.CreateDirectory(lib.ProgramPath + "\\SQL\\");
+        File.WriteAllText(lib.ProgramPath + "\\SQL\\ACT.SQL", " AND YOKALAN = 1");
+        Assert.True(lib.EntegrasyonGetServerInfo(Secenekler()));
+        Assert.Contains("GetServerRecord3 : Invalid column name 'YOKALAN'", Yardimci.Log(lib));
+        Assert.DoesNotContain("Object reference", Yardimci.Log(lib));
     }
 
     [Fact]
@@ -132,6 +141,7 @@ public class IndirmeTests
         Assert.Equal("11||", Satir(lib.GetStockData("S11", ""), "STOCKID,BARCODE"));
         Assert.Equal("11|2700011|", Satir(lib.GetStockData("2700011012505", ""), "STOCKID,BARCODE"));
         Assert.Empty(lib.GetStockData("S12", "").Rows);
+        Assert.Empty(lib.GetStockData("270001", "").Rows);
         Assert.Equal("Çay 1 kg|8690000000017|", Satir(lib.GetStockForStockId("10", ""), "STOCKNAME,BARCODE"));
         Assert.Null(lib.GetStockForStockId("", ""));
     }

@@ -115,6 +115,17 @@ public class PaketTests
         Assert.Equal(1, Sevket(lib, paket));
         Assert.Equal("1,SV003|", Sorgu(lib, "SELECT PDELIVERYID, PDELIVERYNO FROM PDELIVERY"));
         Assert.Equal("1,2|", Sorgu(lib, "SELECT PDELIVERYID, COUNT(*) FROM PDELIVERYITEM GROUP BY PDELIVERYID"));
+
+        // one delivery with two packages; the second reshipped alone leaves the first one's items in it
+        int paket2 = lib.PaketOlustur(Satirlar(new object[] { 20, 11, 1, 70, 2, 0, 0, 0 }), ref no, 338, 1, 2, 8, true);
+        DataTable ikisi = Paketler(paket);
+        ikisi.Rows.Add(paket2, 70, 20);
+        lib.BeginTransaction();
+        Assert.Equal(1, lib.PaketSevkiyatOlustur(ikisi, 1, "1", 20, 15076));
+        lib.CommitTransaction();
+        Assert.Equal(2, Sevket(lib, paket2));
+        Assert.Equal("1,1|2,2|", Sorgu(lib, "SELECT PDELIVERYID, PPACKAGEID FROM PDELIVERYPACK ORDER BY PDELIVERYID, PPACKAGEID"));
+        Assert.Equal("1,10,3|1,11,2|2,11,1|", Sorgu(lib, "SELECT PDELIVERYID, STOCKID, QUANTITY FROM PDELIVERYITEM ORDER BY PDELIVERYID, STOCKID"));
     }
 
     [Fact]
@@ -184,5 +195,16 @@ public class PaketTests
         Assert.Equal("FT002,101,20,20,1.6,21.6,30|", Sorgu(lib, "SELECT RECEIPTNO, TRANSTYPE, ACTID, PRODUCTSUM, VATSUM, TOTAL, DUEDAY FROM INVOICE"));
         Assert.Equal("11,1,20,1.6|", Sorgu(lib, "SELECT STOCKID, QUANTITY, TOTAL, VATTOTAL FROM INVOICEITEM"));
         Assert.Equal("3|3|", Sorgu(lib, "SELECT STATUS FROM ORDERSITEM WHERE ITEMNO = 2 UNION ALL SELECT STATUS FROM ORDERS"));
+
+        // a package line whose order line is not in ORDERSITEM is invoiced without the order's price
+        int paket3 = lib.PaketOlustur(Satirlar(new object[] { 20, 11, 1, 70, 9, 0, 0, 0 }), ref no, 338, 1, -1, 8, false);
+        Assert.Equal(2, lib.PaketFaturaOlustur(Paketler(paket3), 0, 1, "G1", 0, SeciliSiparis(), 20));
+        Assert.Equal("11,1,,9,70|", Sorgu(lib, "SELECT STOCKID, QUANTITY, PRICE, EDITUSERID, INSERTUSERID FROM INVOICEITEM WHERE RECEIPTID = 2"));
+
+        // delivery trans numbers follow the delivery's own trans, whatever the order lines are
+        int paket4 = lib.PaketOlustur(Satirlar(new object[] { 20, 11, 1, 70, 2, 0, 0, 0 }, new object[] { 20, 10, 1, 70, 1, 0, 0, 0 }), ref no, 338, 1, 2, 8, true);
+        int sevk4 = Sevket(lib, paket4);
+        Assert.Equal(2, lib.PaketIrsaliyeOlustur(Paketler(paket4), sevk4, 20, 0, 1, SeciliSiparis()));
+        Assert.Equal("2,1|1,2|", Sorgu(lib, "SELECT ITEMNO, TRANSITEMNO FROM PDELIVERYTRANS WHERE RECEIPTID = " + sevk4 + " ORDER BY TRANSITEMNO"));
     }
 }

@@ -7,7 +7,7 @@ namespace ExcelToOrders
       protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs args)
       {
           base.OnCellFormatting(args);
-          if (args.RowIndex == 0)
+          if (args.RowIndex < 1 || args.ColumnIndex < 0)
               return; 
           if (this.IsRepeatedCellValue(args.RowIndex, args.ColumnIndex))
           {

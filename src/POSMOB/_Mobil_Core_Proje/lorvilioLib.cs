@@ -100,7 +100,11 @@ public partial class lorvilioLib
                     if (dsSevkDel.Rows.Count > 0)
                     {
                         RunCommand_("DELETE PDELIVERYITEM WHERE COMPANYID=" + Companyid + " AND CPERIODID=" + Cperiodid +
-                            " AND PDELIVERYID=" + dsSevkDel.Rows[0]["PDELIVERYID"].ToString() + "", null);
+                            " AND PDELIVERYID=" + dsSevkDel.Rows[0]["PDELIVERYID"].ToString() +
+                            " AND EXISTS (SELECT 1 FROM PPACKAGEITEM P WHERE P.COMPANYID=PDELIVERYITEM.COMPANYID AND P.CPERIODID=PDELIVERYITEM.CPERIODID" +
+                            " AND P.PPACKAGEID=" + dr["PPACKAGEID"].ToString() + " AND P.STOCKID=PDELIVERYITEM.STOCKID AND P.QUANTITY=PDELIVERYITEM.QUANTITY" +
+                            " AND P.ORDERSID=PDELIVERYITEM.GLBALERTID AND P.ORDERSITEMNO=PDELIVERYITEM.EDITUSERID" +
+                            " AND ISNULL(P.STOCKLOTSID,0)=ISNULL(PDELIVERYITEM.INSERTUSERID,0))", null);
 
                         RunCommand_("DELETE PDELIVERYPACK WHERE COMPANYID=" + Companyid + " AND CPERIODID=" + Cperiodid +
                             " AND PPACKAGEID=" + dr["PPACKAGEID"].ToString() + "", null);

@@ -293,7 +293,7 @@ using System.Collections;
                         p.Clear();
                         AddParams_(p, "RECEIPTID", pdeliveryID);
                         AddParams_(p, "TRANSDATE", transdate);
-                        dsTemp = GetDataTableForParams_("SELECT MAX(ITEMNO) MAXTRANSITEMNO FROM PDELIVERYTRANS WHERE " + CompPeriodWhere() +
+                        dsTemp = GetDataTableForParams_("SELECT MAX(TRANSITEMNO) MAXTRANSITEMNO FROM PDELIVERYTRANS WHERE " + CompPeriodWhere() +
                                               " AND TRANSDATE = @TRANSDATE AND RECEIPTID = @RECEIPTID", p);
 
                         //--pdelivery trans

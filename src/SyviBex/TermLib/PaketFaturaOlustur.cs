@@ -162,8 +162,8 @@ public partial class lorvilioLib
 
                             AddParams_(arraylist, "INSERTDATE", System.DateTime.Now);
                             AddParams_(arraylist, "GLBALERTID", dspackageRow["ACTID"]);
-                            AddParams_(arraylist, "EDITUSERID", drItem["ITEMNO"]);
-                            AddParams_(arraylist, "INSERTUSERID", drItem["RECEIPTID"]);
+                            AddParams_(arraylist, "EDITUSERID", StrToInt(nAnaItemNo));
+                            AddParams_(arraylist, "INSERTUSERID", StrToInt(nAnaRecNo));
                             InsertTable_("INVOICEITEM", arraylist);
                             nItemNoSequence++;
                         }

@@ -355,6 +355,7 @@ class lorvilioLibCe
             catch (Exception ex)
             {
                 SrvLib.WriteLog(tableName + " Hata DoBulkCopy:" + ex.Message);
+                throw;
             }
         }
     }
@@ -447,11 +448,11 @@ class lorvilioLibCe
                 }
                 catch (SqlException sqlex)
                 {
-                    SrvLib.MsgUyar(sqlex.Message + " TableName : " + CeTableName);
+                    throw new Exception(sqlex.Message + " TableName : " + CeTableName);
                 }
                 catch (Exception ex)
                 {
-                    SrvLib.MsgUyar(ex.Message + " TableName : " + CeTableName);
+                    throw new Exception(ex.Message + " TableName : " + CeTableName);
                 }                 
             }
             catch(SqlCeException sqlceex)
@@ -462,6 +463,7 @@ class lorvilioLibCe
             {
                 // Report errors
                 SrvLib.MsgUyar(ex.Message);
+                throw;
             }                     
         }
         finally

@@ -502,11 +502,11 @@ using Microsoft.Win32;
             for (int i = 0; i < VControl.Controls.Count; i++)
             {
                 if (VControl.Controls[i].GetType() == typeof(Panel))
-                    ScaleControl(VControl.Controls[i], SWidth, SHeight);
+                    ScaleControl(VControl.Controls[i], ProjeEkranWidth, ProjeEkranHeight);
             }
 
             for (int i = 0; i < VControl.Controls.Count; i++)
-                ScaleControl(VControl.Controls[i], SWidth, SHeight);
+                ScaleControl(VControl.Controls[i], ProjeEkranWidth, ProjeEkranHeight);
         }
 
         public void SetStartupProsess()
@@ -645,6 +645,8 @@ using Microsoft.Win32;
                 if (str.Length < 19) { return "LogFiles" + (str.Length + 1).ToString() + "." + filetype; }
                 else
                 {
+                    fileInfo = new FileInfo(ProgramPath + "LogFiles\\LogFiles20." + filetype);
+                    if (fileInfo.Exists) fileInfo.Delete();
                     for (int i = 19; i > -1; i--)
                     {
                         fileInfo = new FileInfo(ProgramPath + "LogFiles\\LogFiles" + i.ToString() + "." + filetype);
@@ -673,7 +675,7 @@ using Microsoft.Win32;
                 }
                 else
                 {
-                    fileInfo = new FileInfo(ProgramPath + "LogFiles\\LogFile" + i + ".ini");
+                    fileInfo = new FileInfo(ProgramPath + "LogFiles\\LogFile" + i + "." + filetype);
                     if (fileInfo.Exists) fileInfo.MoveTo(ProgramPath + "LogFiles\\LogFile" + (i + 1).ToString() + "." + filetype);
                 }
             }
