@@ -65,7 +65,8 @@ public class YuklemeTests
         Assert.True(lib.CeConnectdb());
         lorvilioLib.EntegrasyonParamInfo p = new lorvilioLib.EntegrasyonParamInfo();
         Assert.True(lib.EntegrasyonGetServerInfo(p), Yardimci.Log(lib));
-        foreach (string s in Yerel) lib.CeRunCommand(s.Replace("@BUGUN", "'" + DateTime.Today.ToString("dd.MM.yyyy") + "'"), null);
+        string bugun = "'" + DateTime.Today.ToString("dd.MM.yyyy") + "'";
+        foreach (string s in Yerel) lib.CeRunCommand(s.Replace("@BUGUN", bugun), null);
         bool gonderiliyor = false;
 
         lib.EntegrasyonSendRecordToServer(ref gonderiliyor, false, true);
@@ -108,7 +109,6 @@ public class YuklemeTests
         Assert.Equal("4|", Satir(lib, "SELECT COUNT(*) FROM ACTTRANS WHERE ACTID = 20"));
 
         // a retail invoice first does not make the invoices after it retail
-        string bugun = "'" + DateTime.Today.ToString("dd.MM.yyyy") + "'";
         lib.CeRunCommand("INSERT INTO INVOICE (COMPANYID, CPERIODID, RECEIPTID, TRANSTYPE, STATUS, ACTID, RECEIPTNO, TOTAL, TRANSDATE) VALUES (1, 2, 5, 101, 4, 21, 'P5', 10, " + bugun + ")", null);
         lib.CeRunCommand("INSERT INTO INVOICE (COMPANYID, CPERIODID, RECEIPTID, TRANSTYPE, STATUS, ACTID, RECEIPTNO, TOTAL, TRANSDATE) VALUES (1, 2, 6, 104, 2, 21, 'R6', 25, " + bugun + ")", null);
         Assert.True(lib.SendDosya("INVOICE", "RECEIPTID"));

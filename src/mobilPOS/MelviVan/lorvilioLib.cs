@@ -499,6 +499,7 @@ using Microsoft.Win32;
             VControl.Refresh();
             VControl.Tag = "99";
 
+            // Scale above has scaled the children too: they are only walked, at factor 1
             for (int i = 0; i < VControl.Controls.Count; i++)
             {
                 if (VControl.Controls[i].GetType() == typeof(Panel))
