@@ -85,7 +85,7 @@ public partial class lorvilioLib
 
 
     public const uint FILE_DEVICE_HAL = 0x00000101;
-    public const uint METHOD_BUFFECrimson = 0;
+    public const uint METHOD_BUFFERED = 0;
     public const uint FILE_ANY_ACCESS = 0;
 
     

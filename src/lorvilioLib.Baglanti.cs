@@ -773,15 +773,15 @@ public partial class lorvilioLib
         return VTarihFor;
     }
 
-    public bool FieldToBoolean(object dt)
+    public bool FieldToBoolean(object Field)
     {
         try
         {
-            if (dt.ToString() == "")
+            if (Field.ToString() == "")
                 return false;
             else
             {
-                if (dt.ToString() == "True")
+                if (Field.ToString() == "True")
                     return true;
                 else
                     return false;
@@ -799,26 +799,26 @@ public partial class lorvilioLib
     }
 
 
-    public double FieldToFloat(object dt)
+    public double FieldToFloat(object Field)
     {
         try
         {
-            if (dt.ToString() == "")
+            if (Field.ToString() == "")
                 return 0;
             else
-                return Convert.ToDouble(dt.ToString());
+                return Convert.ToDouble(Field.ToString());
         }
         catch { return 0; }
     }
 
-    public DateTime FieldToDateTime(object dt)
+    public DateTime FieldToDateTime(object Field)
     {
         try
         {
-            if (dt.ToString() == "")
+            if (Field.ToString() == "")
                 return Convert.ToDateTime("01.01.1900");
             else
-                return Convert.ToDateTime(dt.ToString());
+                return Convert.ToDateTime(Field.ToString());
         }
         catch { return Convert.ToDateTime("01.01.1900"); }
     }
@@ -829,11 +829,11 @@ public partial class lorvilioLib
     }
 
 
-    public int FieldToInt(object dt)
+    public int FieldToInt(object Field)
     {
         try
         {
-            double ddt = FieldToFloat(dt);
+            double ddt = FieldToFloat(Field);
             return Convert.ToInt32(ddt.ToString("##0"));
         }
         catch { return 0; }

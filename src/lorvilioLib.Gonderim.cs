@@ -21,7 +21,7 @@ public partial class lorvilioLib
         ayrintidosya = VTableName + "ITEM";
         try
         {
-            ArrayList alanadi = new ArrayList();
+            ArrayList ParamList = new ArrayList();
             Online = true;
             if (VTableName == "STOCK")
             {
@@ -103,18 +103,18 @@ public partial class lorvilioLib
                 }
                 if (!kayitAtla)
                 {
-                    alanadi.Clear();
+                    ParamList.Clear();
                     for (int q = 0; q < panelBaslikDosya.Columns.Count; q++)
                     {
                         if (VTableName == "STOCK" && panelBaslikDosya.Columns[q].ColumnName == "UNITNAME")
                             continue;
                         if (VTableName == "ACT" && panelBaslikDosya.Columns[q].ColumnName == "REMTYPENAME")
                             continue;
-                        AddParams_(alanadi, panelBaslikDosya.Columns[q].ColumnName, panelBaslikDosya.Rows[p][panelBaslikDosya.Columns[q].ColumnName]);
+                        AddParams_(ParamList, panelBaslikDosya.Columns[q].ColumnName, panelBaslikDosya.Rows[p][panelBaslikDosya.Columns[q].ColumnName]);
                         if (VTableName == "STOCK" || VTableName == "ACT")
                         {
                             if (panelBaslikDosya.Columns[q].ColumnName == "STATUS")
-                                AddParams_(alanadi, "STATUS", 2);
+                                AddParams_(ParamList, "STATUS", 2);
                         }
                     }
                     yenikayit = GetTableMaxValue_(VTableName, Keyfield);
@@ -134,11 +134,11 @@ public partial class lorvilioLib
                         CeRunCommand("UPDATE DELIVERY SET ACTID = " + yenikayit + " WHERE " + CompanyWhere() + " AND ACTID = " + eskiKeyfield, null);
                         CeRunCommand("UPDATE STOCKRECEIPT SET ACTID = " + yenikayit + " WHERE " + CompanyWhere() + " AND ACTID = " + eskiKeyfield, null);
                     }
-                    AddParams_(alanadi, Keyfield, yenikayit);
+                    AddParams_(ParamList, Keyfield, yenikayit);
                     if (VTableName == "STOCKTRANSREC")
                     {
-                        AddParams_(alanadi, "EDITUSERID", UserId);
-                        AddParams_(alanadi, "EDITDATE", GetDate());
+                        AddParams_(ParamList, "EDITUSERID", UserId);
+                        AddParams_(ParamList, "EDITDATE", GetDate());
                     }
                     if (VTableName == "STOCKCOUNT")
                         VRootType = 325;//Stok Sayım Fişi
@@ -155,9 +155,9 @@ public partial class lorvilioLib
                     if (Keyfield == "RECEIPTID")
                     {
                         apno = panelBaslikDosya.Rows[p]["RECEIPTNO"].ToString();
-                        AddParams_(alanadi, "RECEIPTNO", apno);
+                        AddParams_(ParamList, "RECEIPTNO", apno);
                     }
-                    InsertTable_(VTableName, alanadi);
+                    InsertTable_(VTableName, ParamList);
                     if (VRootType == 852)//Adisyon
                     {
                         InsertDetayDosya(panelBaslikDosya.Rows[p], "PUBLICRECEIPTITEM", eskiKeyfield, VRootType, yenikayit, "RECEIPTID", PerakendeSatisProcCalistir);
@@ -265,8 +265,8 @@ public partial class lorvilioLib
                 CeBeginTransaction();
                 if (VTableName != "STOCK" && VTableName != "ACT" && VTableName != "NOTES" && VTableName != "EMPLOYEELOGINOUT")
                 {
-                    int hatafark=CeLib.CeRunCommand("UPDATE " + VTableName + " SET COMPANYID = -1 WHERE " + Keyfield + "=" + eskiKeyfield, null).IndexOf("unique index");
-                    if (hatafark > -1)
+                    int uniqueIndexHatasi=CeLib.CeRunCommand("UPDATE " + VTableName + " SET COMPANYID = -1 WHERE " + Keyfield + "=" + eskiKeyfield, null).IndexOf("unique index");
+                    if (uniqueIndexHatasi > -1)
                     {
                         CeLib.CeRunCommand("DELETE " + VTableName + " WHERE " + Keyfield + "=" + eskiKeyfield, null);
                         CeLib.CeRunCommand("DELETE " + VTableName + "ITEM WHERE " + Keyfield + "=" + eskiKeyfield, null);
@@ -306,13 +306,13 @@ public partial class lorvilioLib
     {
         using (DataTable dttrans = CeGetDataTable("SELECT * FROM PUANPROMOSYONTRANS WHERE " + CompPeriodWhere() + " AND ROOT = 101 AND ROOTID = " + drBaslik["RECEIPTID"].ToString()))
         {
-            ArrayList alanadi = new ArrayList();
+            ArrayList ParamList = new ArrayList();
             for (int p = 0; p < dttrans.Rows.Count; p++)
             {
                 for (int q = 0; q < dttrans.Columns.Count; q++)
-                    AddParams_(alanadi, dttrans.Columns[q].ColumnName, dttrans.Rows[p][dttrans.Columns[q].ColumnName]);
-                AddParams_(alanadi, "ROOTID", VRootId);
-                InsertTable_("PUANPROMOSYONTRANS", alanadi);
+                    AddParams_(ParamList, dttrans.Columns[q].ColumnName, dttrans.Rows[p][dttrans.Columns[q].ColumnName]);
+                AddParams_(ParamList, "ROOTID", VRootId);
+                InsertTable_("PUANPROMOSYONTRANS", ParamList);
             }
             CeRunCommand("DELETE PUANPROMOSYONTRANS WHERE " + CompPeriodWhere() + " AND ROOT = 101 AND ROOTID = " + drBaslik["RECEIPTID"].ToString(), null);
         }

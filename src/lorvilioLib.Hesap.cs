@@ -83,7 +83,7 @@ using System.Runtime.InteropServices;
                 int takeupv = 0;
                 string amountfield;
                 bool vatManual = false;
-                bool dd = SystemDoviz == drBaslik["CURRCODE"].ToString();
+                bool sistemDovizi = SystemDoviz == drBaslik["CURRCODE"].ToString();
 
                 for (int i = 0; i < dtFisDetay.Rows.Count; i++)
                 {
@@ -95,9 +95,8 @@ using System.Runtime.InteropServices;
                     ProductTotal = StrToFloat(dr["TOTAL"].ToString());
 
                     GenelTotal = GenelTotal + ProductTotal;
-                    double[] dsCC;
-                    dsCC = new double[] { FieldToFloat(dr["DISCOUNT1"]), FieldToFloat(dr["DISCOUNT2"]), FieldToFloat(dr["DISCOUNT3"]), FieldToFloat(dr["DISCOUNT4"]), FieldToFloat(dr["DISCOUNT5"]), FieldToFloat(dr["DISCOUNT6"]) };
-                    DiscountTotal = IskontoBul(ProductTotal, dsCC);
+                    double[] iskontolar = new double[] { FieldToFloat(dr["DISCOUNT1"]), FieldToFloat(dr["DISCOUNT2"]), FieldToFloat(dr["DISCOUNT3"]), FieldToFloat(dr["DISCOUNT4"]), FieldToFloat(dr["DISCOUNT5"]), FieldToFloat(dr["DISCOUNT6"]) };
+                    DiscountTotal = IskontoBul(ProductTotal, iskontolar);
 
 
                     FirstDiscountTotal = FirstDiscountTotal + DiscountTotal;
@@ -178,9 +177,8 @@ using System.Runtime.InteropServices;
                     DataRow dr = dtFisDetay.Rows[i];
                     ProductTotal = FieldToFloat(dr["TOTAL"]);
 
-                    double[] dsCC;
-                    dsCC = new double[] { FieldToFloat(dr["DISCOUNT1"]), FieldToFloat(dr["DISCOUNT2"]), FieldToFloat(dr["DISCOUNT3"]), FieldToFloat(dr["DISCOUNT4"]), FieldToFloat(dr["DISCOUNT5"]), FieldToFloat(dr["DISCOUNT6"]) };
-                    iskTutar = IskontoBul(ProductTotal, dsCC);
+                    double[] iskontolar = new double[] { FieldToFloat(dr["DISCOUNT1"]), FieldToFloat(dr["DISCOUNT2"]), FieldToFloat(dr["DISCOUNT3"]), FieldToFloat(dr["DISCOUNT4"]), FieldToFloat(dr["DISCOUNT5"]), FieldToFloat(dr["DISCOUNT6"]) };
+                    iskTutar = IskontoBul(ProductTotal, iskontolar);
                     ProductTotal = ProductTotal - iskTutar;
                     dr["NETTOTAL"] = ProductTotal;
 
@@ -276,7 +274,7 @@ using System.Runtime.InteropServices;
                     {
                         BreakTotal = BreakTotal + (FieldToDateTime(dr["DUEDATE"]) - FieldToDateTime(drBaslik["TRANSDATE"])).TotalDays * FieldToFloat(dr["TOTAL"]);
                     }
-                    if (dd)
+                    if (sistemDovizi)
                     {
                         dr["CURRTOTAL"] = MyRound(FieldToFloat(dr["CURRTOTAL"]));
 
@@ -344,14 +342,14 @@ using System.Runtime.InteropServices;
                 if (!vatManual)
                 {
                     GenelVatTotal = 0;
-                    bool bullContm = false;
+                    bool takeUpEklendi = false;
                     for (int j = 0; j < 4; j++)
                     {
-                        if (!bullContm)
+                        if (!takeUpEklendi)
                         {
                             if (ToplamKdv[j] == takeupv && TakeUpSum > 0)
                             {
-                                bullContm = true;
+                                takeUpEklendi = true;
                                 ToplamAra[j] = ToplamAra[j] + TakeUpSum;
                                 ToplamAraKdv[j] = ToplamAraKdv[j] + TakeUpSum;
                                 ToplamHesapKdv[j] = MyRound(ToplamHesapKdv[j] + TakeUpSum * takeupv, "2");
@@ -458,13 +456,13 @@ using System.Runtime.InteropServices;
                     iSatir = iSatir + 1;
                     if (FieldToFloat(dr["NETTOTAL"]) > 0)
                     {
-                        double tah;
+                        double fark;
                         if (BreakTotal > FieldToFloat(drBaslik["BREAKTOTAL"]))
-                            tah = -0.01;
+                            fark = -0.01;
                         else
-                            tah = 0.01;
-                        BreakTotal = BreakTotal + tah;
-                        dr["NETTOTAL"] = FieldToFloat(dr["NETTOTAL"]) + (tah);
+                            fark = 0.01;
+                        BreakTotal = BreakTotal + fark;
+                        dr["NETTOTAL"] = FieldToFloat(dr["NETTOTAL"]) + fark;
                     }
                 }
 
@@ -485,7 +483,7 @@ using System.Runtime.InteropServices;
 
                 drBaslik["TOTAL"] = FieldToFloat(drBaslik["PRODUCTSUM"]) - FieldToFloat(drBaslik["DISCOUNTSUM"]) - VatInOutTotal + FieldToFloat(drBaslik["VATSUM"])
                     + FieldToFloat(drBaslik["TAXPRIVATESUM"]) - (FieldToFloat(drBaslik["TAKEUPTAXSUM"]) + FieldToFloat(drBaslik["STOPAJ"])) + FieldToFloat(drBaslik["ROTATETOTAL"]) + TakeUpSum;
-                if (dd)
+                if (sistemDovizi)
                     CurrBakTotal = CurrTotal * FieldToFloat(drBaslik["CURREXC"]);
                 CurrBakTotal = CurrBakTotal - FieldToFloat(drBaslik["DISCOUNTSUM"]) - VatInOutTotal + FieldToFloat(drBaslik["VATSUM"])
                     + FieldToFloat(drBaslik["TAXPRIVATESUM"]) - (FieldToFloat(drBaslik["TAKEUPTAXSUM"]) + FieldToFloat(drBaslik["STOPAJ"])) + TakeUpSum;

@@ -535,9 +535,9 @@ public partial class lorvilioLib
         if (Deger == null) return Deger;
         return Deger.Replace("'", "''");
     }
-    public bool GetKayitVarmi(String TablaName, String Kolon, String Deger)
+    public bool GetKayitVarmi(String TableName, String Kolon, String Deger)
     {
-        dsTemp = CeGetDataTable("SELECT " + Kolon + " FROM " + TablaName + "  WHERE " + CompanyWhere() + " AND  " + Kolon + "='" + TirnakKacir(Deger) + "'");
+        dsTemp = CeGetDataTable("SELECT " + Kolon + " FROM " + TableName + "  WHERE " + CompanyWhere() + " AND  " + Kolon + "='" + TirnakKacir(Deger) + "'");
         if (dsTemp.Rows.Count > 0)
         {
             return true;

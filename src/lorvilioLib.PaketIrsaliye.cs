@@ -107,27 +107,27 @@ using System.Collections;
                                     "WHERE PP.COMPANYID=" + Companyid + " AND PP.CPERIODID=" + Cperiodid + " AND PD.PDELIVERYID=" + pdeliveryID +
                                     " GROUP BY\tPP.STOCKID, PP.STOCKNO, PP.STOCKNAME, PP.ORDERSID, PP.ORDERSITEMNO";
                 }
-                String gectici1 = "0";
-                String gectici2 = "0";
+                String siparisId = "0";
+                String siparisItemNo = "0";
                 using (DataTable dtemp = GetDataTable_(sqlcls))
                 {
                     for (int a = 0; a < dtemp.Rows.Count; a++)
                     {
-                        gectici1 = dtemp.Rows[a]["ORDERSID"].ToString();
-                        gectici2 = dtemp.Rows[a]["ORDERSITEMNO"].ToString();
-                        if (gectici1 == "0" || gectici2 == "0")
+                        siparisId = dtemp.Rows[a]["ORDERSID"].ToString();
+                        siparisItemNo = dtemp.Rows[a]["ORDERSITEMNO"].ToString();
+                        if (siparisId == "0" || siparisItemNo == "0")
                         {
-                            DataRow[] dwAray = dsSeciliSiparisListe.Select("(STOCKID = " + dtemp.Rows[a]["STOCKID"].ToString() + ") AND CHECKCOL=True");
-                            if (dwAray.Length > 0)
+                            DataRow[] rows = dsSeciliSiparisListe.Select("(STOCKID = " + dtemp.Rows[a]["STOCKID"].ToString() + ") AND CHECKCOL=True");
+                            if (rows.Length > 0)
                             {
-                                gectici1 = dwAray[0]["RECEIPTID"].ToString();
-                                gectici2 = dwAray[0]["ITEMNO"].ToString();
+                                siparisId = rows[0]["RECEIPTID"].ToString();
+                                siparisItemNo = rows[0]["ITEMNO"].ToString();
                             }
                         }
 
                         sp.Clear();
-                        AddParams_(sp, "RECEIPTID", gectici1);
-                        AddParams_(sp, "ITEMNO", gectici2);
+                        AddParams_(sp, "RECEIPTID", siparisId);
+                        AddParams_(sp, "ITEMNO", siparisItemNo);
                         AddParams_(sp, "STOCKID", dtemp.Rows[a]["STOCKID"]);
                         using (DataTable dtemp2 = GetDataTableForParams_("SELECT * FROM ORDERSITEM WHERE COMPANYID = " + Companyid + " AND CPERIODID =" + Cperiodid + " AND RECEIPTID=@RECEIPTID AND ITEMNO=@ITEMNO AND STOCKID=@STOCKID", sp))
                         {
@@ -181,8 +181,8 @@ using System.Collections;
                                 AddParams_(p, "REZERVE2", drOrders["REZERVE2"]);
                             }
                             AddParams_(p, "INSERTDATE", DateTime.Now);
-                            AddParams_(p, "GLBALERTID", gectici1);
-                            AddParams_(p, "EDITUSERID", gectici2);
+                            AddParams_(p, "GLBALERTID", siparisId);
+                            AddParams_(p, "EDITUSERID", siparisItemNo);
                             AddParams_(p, "INSERTUSERID", dspaketList2.Rows[a]["INSERTUSERID"]);
                             #endregion
                             InsertTable_("DELIVERYITEM", p);

@@ -335,7 +335,7 @@ class lorvilioLibCe
         return "";
     }
 
-    private void DoBulkCopy(bool keepNulls, DataTable reader, string tableName, String[] KeyField, bool NewTable)
+    private void DoBulkCopy(bool keepNulls, DataTable dtServer, string tableName, String[] KeyField, bool NewTable)
     {
         SqlCeBulkCopyOptions bulkCopyOptions = new SqlCeBulkCopyOptions();
         if (keepNulls) bulkCopyOptions = bulkCopyOptions | SqlCeBulkCopyOptions.KeepNulls;
@@ -345,7 +345,7 @@ class lorvilioLibCe
             try
             {
                 if (NewTable) KeyField = new string[0];
-                bulkCopy.WriteToServer(reader);
+                bulkCopy.WriteToServer(dtServer);
                 ArrayList SqlParams = new ArrayList();
                 SqlParams.Clear();
                 CeAddParams(SqlParams, "LAST_REFRESH_DATE", SrvLib.GetDate());
@@ -477,16 +477,16 @@ class lorvilioLibCe
     {
         try
         {
-            DataTable dtOraclefields = CeGetDataTable("select COLUMN_NAME, CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.columns WHERE TABLE_NAME = '" + TableName + "' AND DATA_TYPE = 'NVARCHAR'");
+            DataTable dtCEfields = CeGetDataTable("select COLUMN_NAME, CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.columns WHERE TABLE_NAME = '" + TableName + "' AND DATA_TYPE = 'NVARCHAR'");
             DataTable dtMSSQLfields = SrvLib.GetDataTable_("SELECT b.name, b.length FROM SYSOBJECTS A, SYSCOLUMNS B where a.id = b.id and a.name = '" + TableName + "' and b.xtype = 231");
-            for (int i = 0; i < dtOraclefields.Rows.Count; i++)
+            for (int i = 0; i < dtCEfields.Rows.Count; i++)
             {
                 for (int x = 0; x < dtMSSQLfields.Rows.Count; x++)
                 {
-                    if (dtMSSQLfields.Rows[x]["name"].ToString() == dtOraclefields.Rows[i]["COLUMN_NAME"].ToString())
+                    if (dtMSSQLfields.Rows[x]["name"].ToString() == dtCEfields.Rows[i]["COLUMN_NAME"].ToString())
                     {
-                        if (SrvLib.FieldToInt(dtMSSQLfields.Rows[x]["length"]) != SrvLib.FieldToInt(dtOraclefields.Rows[i]["CHARACTER_MAXIMUM_LENGTH"]))
-                            CeRunCommand("ALTER TABLE " + TableName + " ALTER COLUMN " + dtOraclefields.Rows[i]["COLUMN_NAME"].ToString() + " NVARCHAR(" +dtMSSQLfields.Rows[x]["length"].ToString() + ")", null);                       
+                        if (SrvLib.FieldToInt(dtMSSQLfields.Rows[x]["length"]) != SrvLib.FieldToInt(dtCEfields.Rows[i]["CHARACTER_MAXIMUM_LENGTH"]))
+                            CeRunCommand("ALTER TABLE " + TableName + " ALTER COLUMN " + dtCEfields.Rows[i]["COLUMN_NAME"].ToString() + " NVARCHAR(" +dtMSSQLfields.Rows[x]["length"].ToString() + ")", null);                       
                         break;
                     }
                 }
