@@ -201,7 +201,7 @@ public partial class lorvilioLib
 
             sIP = sIP[0].Split('\\');
             if (sIP[0].IndexOf('.') > 0)
-                ServerIP = sIP[0].ToString();
+                ServerIP = sIP[0];
             else
             {
                 IPAddress[] ServerIPs = Dns.GetHostByName(sIP[0]).AddressList;
@@ -596,8 +596,7 @@ public partial class lorvilioLib
 
     internal double OranBul(object Field, double Oran)
     {
-        double val1 = OranBulValue(StrToFloat(Field.ToString()), Oran);
-        return val1;
+        return OranBulValue(StrToFloat(Field.ToString()), Oran);
     }
 
     #endregion

@@ -257,9 +257,7 @@ public partial class lorvilioLib
         {
             if (NewDate.Year < 2010)
                 return false;
-            SYSTEMTIME st;
-
-            st = new SYSTEMTIME();
+            SYSTEMTIME st = new SYSTEMTIME();
             st.wYear = System.Convert.ToInt16(NewDate.Year);
             st.wMonth = System.Convert.ToInt16(NewDate.Month);
             st.wDay = System.Convert.ToInt16(NewDate.Day);
@@ -475,8 +473,8 @@ public partial class lorvilioLib
     }
 
     public void SetCeLib()
-    {   lorvilioLib lib=this;
-        CeLib.SrvLib = lib;
+    {
+        CeLib.SrvLib = this;
     }
 
     public bool CeConnectdb()
@@ -517,8 +515,8 @@ public partial class lorvilioLib
     public bool Connectdb()
     {
         try
-        {   lorvilioLib lib=this;
-            CeLib.SrvLib = lib;
+        {
+            CeLib.SrvLib = this;
             SqlConnectionString = string.Format("Data Source={0};Initial Catalog={1};User Id={2};Password={3};Connection Timeout=30;Workstation ID={4}",
             ServerName, DatabaseName, Sqluser, Sqlpass, CihazAciklama);
             if (dbGlobal == null)
@@ -739,9 +737,9 @@ public partial class lorvilioLib
         string VTarihFor = "";
         if (VSn == "")
             return VTarihFor;
-        int VGUN = StrToInt((StrToInt(VSn.ToString()) / 86400).ToString());
-        int VSAAT = StrToInt(((StrToInt(VSn.ToString()) - (VGUN * 86400)) / 3600).ToString());
-        int VDAKIKA = StrToInt(((StrToInt(VSn.ToString()) - (VGUN * 86400) - (VSAAT * 3600)) / 60).ToString());
+        int VGUN = StrToInt(VSn.ToString()) / 86400;
+        int VSAAT = (StrToInt(VSn.ToString()) - (VGUN * 86400)) / 3600;
+        int VDAKIKA = (StrToInt(VSn.ToString()) - (VGUN * 86400) - (VSAAT * 3600)) / 60;
         int VSANIYE = StrToInt(VSn) - (VGUN * 86400) - (VSAAT * 3600) - (VDAKIKA * 60);
         if (VGUN > 0)
             VTarihFor = VGUN + " g";
@@ -759,9 +757,9 @@ public partial class lorvilioLib
         string VTarihFor = "";
         if (VSn == "")
             return VTarihFor;
-        int VGUN = StrToInt((StrToInt(VSn.ToString()) / 86400).ToString());
-        int VSAAT = StrToInt(((StrToInt(VSn.ToString()) - (VGUN * 86400)) / 3600).ToString());
-        int VDAKIKA = StrToInt(((StrToInt(VSn.ToString()) - (VGUN * 86400) - (VSAAT * 3600)) / 60).ToString());
+        int VGUN = StrToInt(VSn.ToString()) / 86400;
+        int VSAAT = (StrToInt(VSn.ToString()) - (VGUN * 86400)) / 3600;
+        int VDAKIKA = (StrToInt(VSn.ToString()) - (VGUN * 86400) - (VSAAT * 3600)) / 60;
         int VSANIYE = StrToInt(VSn) - (VGUN * 86400) - (VSAAT * 3600) - (VDAKIKA * 60);
         if (VGUN > 0)
             VTarihFor = VGUN + " g";
@@ -794,8 +792,7 @@ public partial class lorvilioLib
     {
         NumberFormatInfo formatInfo = System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
 
-        string decimalsep = formatInfo.NumberDecimalSeparator;
-        return decimalsep;
+        return formatInfo.NumberDecimalSeparator;
     }
 
 
@@ -833,8 +830,7 @@ public partial class lorvilioLib
     {
         try
         {
-            double ddt = FieldToFloat(Field);
-            return Convert.ToInt32(ddt.ToString("##0"));
+            return Convert.ToInt32(FieldToFloat(Field).ToString("##0"));
         }
         catch { return 0; }
     }

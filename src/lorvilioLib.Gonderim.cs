@@ -13,7 +13,6 @@ public partial class lorvilioLib
 {
     public bool SendDosyaWithParam(string VTableName, string Keyfield, bool PerakendeSatisProcCalistir)
     {
-        string apno = "";
         int eskiKeyfield = 0;
         string ayrintidosya;
         if (!CeLib.CeTabloVarmi(VTableName))
@@ -154,8 +153,7 @@ public partial class lorvilioLib
                         VRootType = FieldToInt(panelBaslikDosya.Rows[p]["TRANSTYPE"]);
                     if (Keyfield == "RECEIPTID")
                     {
-                        apno = panelBaslikDosya.Rows[p]["RECEIPTNO"].ToString();
-                        AddParams_(ParamList, "RECEIPTNO", apno);
+                        AddParams_(ParamList, "RECEIPTNO", panelBaslikDosya.Rows[p]["RECEIPTNO"].ToString());
                     }
                     InsertTable_(VTableName, ParamList);
                     if (VRootType == 852)//Adisyon
@@ -399,14 +397,13 @@ public partial class lorvilioLib
     {
         try
         {
-            Color renk = Color.White;
             trxDataGridCheckBoxColumn tsColumn = new trxDataGridCheckBoxColumn();
             tsColumn.Owner = grid;
             tsColumn.MappingName = KolonAdi;//Alanın Tabloda bulunaan Adı
             tsColumn.Width = Genislik;//Sütunun Grid üzerindeki Eni
             tsColumn.NullText = "-Boş-";//Sutunda boş değer bulununca gösterilen değer.
             tsColumn.HeaderText = Baslik;//Sütunun Grid üzerindeki Adı
-            tsColumn.AlternatingBackColor = renk;//Grid üzerinde Kayıtlar Satır Satır Gruplaşıyor Bunun Arkaplan Rengi
+            tsColumn.AlternatingBackColor = Color.White;//Grid üzerinde Kayıtlar Satır Satır Gruplaşıyor Bunun Arkaplan Rengi
             tsColumn.Alignment = HorizontalAlignment.Center;
             tsColumn.ThreeState = false;
             ts1.GridColumnStyles.Add(tsColumn);
@@ -483,7 +480,6 @@ public partial class lorvilioLib
     {
         try
         {
-            Color renk = grid.BackColor;
             trxDataGridTextBoxColumn tsColumn = new trxDataGridTextBoxColumn();
             tsColumn.Owner = grid;
             tsColumn.MappingName = KolonAdi;//Alanın Tabloda bulunaan Adı
@@ -491,7 +487,7 @@ public partial class lorvilioLib
             tsColumn.NullText = "";//Sutunda boş değer bulununca gösterilen değer.
             tsColumn.HeaderText = Baslik;//Sütunun Grid üzerindeki Adı
             tsColumn.Format = VFormat;
-            tsColumn.AlternatingBackColor = renk;//Grid üzerinde Kayıtlar Satır Satır Gruplaşıyor Bunun Arkaplan Rengi
+            tsColumn.AlternatingBackColor = grid.BackColor;//Grid üzerinde Kayıtlar Satır Satır Gruplaşıyor Bunun Arkaplan Rengi
             tsColumn.Alignment = VAlignment;
             ts1.GridColumnStyles.Add(tsColumn);
         }
@@ -504,14 +500,13 @@ public partial class lorvilioLib
     {
         try
         {
-            Color renk = Color.White;
             trxDataGridCheckBoxColumn tsColumn = new trxDataGridCheckBoxColumn();
             tsColumn.Owner = grid;
             tsColumn.MappingName = KolonAdi;                        //Alanın Tabloda bulunaan Adı
             tsColumn.Width = Genislik;                              //Sütunun Grid üzerindeki Eni
             tsColumn.NullText = "-Boş-";                            //Sutunda boş değer bulununca gösterilen değer.
             tsColumn.HeaderText = Baslik;                           //Sütunun Grid üzerindeki Adı
-            tsColumn.AlternatingBackColor = renk;                   //Grid üzerinde Kayıtlar Satır Satır Gruplaşıyor Bunun Arkaplan Rengi
+            tsColumn.AlternatingBackColor = Color.White;            //Grid üzerinde Kayıtlar Satır Satır Gruplaşıyor Bunun Arkaplan Rengi
             tsColumn.Alignment = HorizontalAlignment.Center;
             tsColumn.ThreeState = false;
             ts1.GridColumnStyles.Add(tsColumn);

@@ -169,8 +169,7 @@ using System.Runtime.InteropServices;
 
                 //Satırlar hesaplanıyor
                 double iskTutar = 0;
-                double dskBase;
-                dskBase = 0;
+                double dskBase = 0;
 
                 for (int i = 0; i < dtFisDetay.Rows.Count; i++)
                 {
@@ -526,8 +525,8 @@ using System.Runtime.InteropServices;
         public void GridSonSatiraGit(DataGrid dg, int sonSatir, System.Drawing.Color zeminrenk, System.Drawing.Color yazirenk)
         {
             dg.Select(sonSatir);
-            dg.SelectionBackColor = System.Drawing.Color.Red; ;
-            dg.SelectionForeColor = System.Drawing.Color.White; ;
+            dg.SelectionBackColor = System.Drawing.Color.Red;
+            dg.SelectionForeColor = System.Drawing.Color.White;
             dg.CurrentRowIndex = sonSatir;
         }
         public void SetTusTakimi(Form VSahip, object sender)
@@ -560,7 +559,7 @@ using System.Runtime.InteropServices;
             int hscale = newSize.Height - cnt.Height;
 
 
-            ScaleManuelAll(cnt, (float)wscale, (float)hscale, true);
+            ScaleManuelAll(cnt, wscale, hscale, true);
         }
 
         void ScaleManuelAll(Control ParentCnt, float dx, float dy, bool mainControl)
@@ -632,7 +631,7 @@ using System.Runtime.InteropServices;
 
         public void SetProgresBar(int MinValue, int MaxValue)
         {
-            if ((FRMProgress).IsDisposed) FRMProgress = new TrxControls.trxSplash();
+            if (FRMProgress.IsDisposed) FRMProgress = new TrxControls.trxSplash();
             ScaleControl(FRMProgress);
             FRMProgress.pBar.Minimum = MinValue;
             FRMProgress.pBar.Maximum = MaxValue + 1;
@@ -647,7 +646,7 @@ using System.Runtime.InteropServices;
         public void SetHiderBar(bool IslemSon)
         {
             if (IslemSon) ProgresBarStep("İŞLEM BAŞARI İLE TAMAMLANDI.");
-            if ((FRMProgress).IsDisposed) FRMProgress = new TrxControls.trxSplash();
+            if (FRMProgress.IsDisposed) FRMProgress = new TrxControls.trxSplash();
             ScaleControl(FRMProgress);
             FRMProgress.Text = "İşleminiz Yapılıyor";
             FRMProgress.lblKayitBilgisi.Visible = false;

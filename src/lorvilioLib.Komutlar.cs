@@ -314,8 +314,7 @@ public partial class lorvilioLib
                 }
             }
             SqlString = "UPDATE " + tblname + " SET " + SqlString + " WHERE " + VWhere;
-            String ReturnString = RunCommand_(SqlString, SqlParams);
-            return ReturnString;
+            return RunCommand_(SqlString, SqlParams);
         }
         catch (SqlException sqlExec)
         {

@@ -16,7 +16,6 @@ public partial class lorvilioLib
         panelDetayDosya = CeLib.CeGetDataTable("SELECT * FROM " + VDetayTableName + " WHERE COMPANYID = " + Companyid + " AND " + Keyfield + " = " + PanelDosyaBaslikRef );
 
 
-        int Indis = 0;
         SetNullFields(ref panelDetayDosya);
         for (int i = 0; i < panelDetayDosya.Rows.Count; i++)
         {

@@ -283,7 +283,7 @@ public partial class lorvilioLib
                 anactTrans.Root = 101;
                 anactTrans.RootId = nROOTID;
                 anactTrans.RootReceiptItemNo = 1;
-                anactTrans.RootReceiptNo = ROOTRECEIPTNO.ToString();
+                anactTrans.RootReceiptNo = ROOTRECEIPTNO;
                 AddActTrans(anactTrans);
                 for (int j = 0; j < dss.Rows.Count; j++)
                 {
@@ -297,7 +297,7 @@ public partial class lorvilioLib
                     tmpordersTrans.Root = 101;
                     tmpordersTrans.RootId = nROOTID;
                     tmpordersTrans.TransItemNo = StrToInt(dsTemp.Rows[0]["ITEMNO"].ToString()) + 1;
-                    tmpordersTrans.RootReceiptNo = ROOTRECEIPTNO.ToString();
+                    tmpordersTrans.RootReceiptNo = ROOTRECEIPTNO;
                     tmpordersTrans.RootReceiptItemNo = dss.Rows[j]["ITEMNO"].ToString();
                     tmpordersTrans.Quantity = StrToFloat(dss.Rows[j]["QUANTITY"].ToString());
                     tmpordersTrans.Quantity2 = StrToFloat(dss.Rows[j]["QUANTITY2"].ToString());

@@ -9,8 +9,7 @@ using System.Collections;
         {
             try
             {
-                bool isUseonlyOneItemLine = false;
-                isUseonlyOneItemLine = GetServerParamValue("YESNO_MERGESAMESTOCKORD_102");
+                bool isUseonlyOneItemLine = GetServerParamValue("YESNO_MERGESAMESTOCKORD_102");
 
                 DataTable dspaketList2 = GetDataTable_("SELECT PDELIVERYID,ITEMNO,STOCKID,STOCKNAME,QUANTITY,GLBALERTID,EDITUSERID,INSERTUSERID FROM VE_PDELIVERYITEM WHERE " + CompPeriodWhere() +
                                             " AND PDELIVERYID=" + pdeliveryID);
@@ -81,8 +80,7 @@ using System.Collections;
                 #endregion
                 #region delivery item ekle
 
-                int itemno = 0;
-                itemno = itemno + 1;
+                int itemno = 1;
 
                 sqlcls = "SELECT PP.ITEMNO, " +
                                             "PP.STOCKID, " +

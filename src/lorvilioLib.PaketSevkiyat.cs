@@ -161,7 +161,7 @@ public partial class lorvilioLib
                 {
                     for (int i = 0; i < dsitem.Rows.Count; i++)
                     {
-                        if ((isLogoBakiye == "1"))
+                        if (isLogoBakiye == "1")
                         {
                             double nBak = 0;
                             if (!GetLogoBakiye(dsitem.Rows[i]["STOCKNO"].ToString(), DepotNo, ref nBak))

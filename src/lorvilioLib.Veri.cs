@@ -289,8 +289,7 @@ public partial class lorvilioLib
         cbCombo.DataSource = null;
         cbCombo.Items.Clear();
 
-        DataTable dt = new DataTable();
-        dt = CeGetDataTable(VSql);
+        DataTable dt = CeGetDataTable(VSql);
         cbCombo.DisplayMember = DisplayMember;
         cbCombo.ValueMember = ValueMember;
         cbCombo.DataSource = dt;
@@ -381,8 +380,7 @@ public partial class lorvilioLib
     public string SetPivotSqlIn(string tablename, string Column)
     {
         string sqlIn = "";
-        DataTable dtSqlIn = new DataTable();
-        dtSqlIn = CeGetDataTable("SELECT  " + Column + " FROM " + tablename);
+        DataTable dtSqlIn = CeGetDataTable("SELECT  " + Column + " FROM " + tablename);
         for (int i = 0; i < dtSqlIn.Rows.Count; i++)
         {
             sqlIn += "[" + dtSqlIn.Rows[i][Column].ToString() + "]";
@@ -404,8 +402,7 @@ public partial class lorvilioLib
     public object GetScalarValue(string sqlString)
     {
         SqlCommand comm = CreateCommand(sqlString, null);
-        object value = comm.ExecuteScalar();
-        return value;
+        return comm.ExecuteScalar();
     }
 
 

@@ -294,12 +294,12 @@ using Microsoft.Win32;
 
                 #region (4) Cari - stok anlaşmasından fiyat ve iskonto
                 System.Collections.ArrayList Cp = new ArrayList();
-                AddParams_(Cp, "COMPANYID", (object)Companyid);
-                AddParams_(Cp, "TARIH", (object)GetDate());
-                AddParams_(Cp, "TARIH1", (object)GetDate());
-                AddParams_(Cp, "STOCKID", (object)StockId);
-                AddParams_(Cp, "GRADEID", (object)0);
-                AddParams_(Cp, "ACTID", (object)ActId);
+                AddParams_(Cp, "COMPANYID", Companyid);
+                AddParams_(Cp, "TARIH", GetDate());
+                AddParams_(Cp, "TARIH1", GetDate());
+                AddParams_(Cp, "STOCKID", StockId);
+                AddParams_(Cp, "GRADEID", 0);
+                AddParams_(Cp, "ACTID", ActId);
                 dsTemp = GetDataTableForParams_("SELECT * FROM ACTSTOCKCONT WITH (INDEX(PK_ACTSTOCKCONT)) WHERE COMPANYID = @COMPANYID " +
                                               " AND CASE WHEN CONTSTARTDATE IS NULL THEN 1 ELSE " +
                                               "  CASE WHEN @TARIH >= CONTSTARTDATE THEN 1 ELSE 0 END END = 1" +
@@ -484,8 +484,7 @@ using Microsoft.Win32;
                 VControl.Height = Screen.PrimaryScreen.Bounds.Height;
             }
             SetSplashForm(VControl);
-            System.Drawing.SizeF Ls;
-            Ls = new System.Drawing.SizeF();
+            System.Drawing.SizeF Ls = new System.Drawing.SizeF();
             if (VControl.Tag != null) if (VControl.Tag.ToString() == "99") return;
 
             float NewSWidth = (float)SWidth / (float)ProjeEkranWidth;
@@ -547,8 +546,8 @@ using Microsoft.Win32;
                         mssqlCom.CommandType = CommandType.Text;
                         mssqlCom.Connection = mssqlCon;
                         mssqlCom.CommandText = QSQL;
-                        mssqlCom.Parameters.Add("@STOKNO", SqlDbType.VarChar, 50).Value = (object)LogoStockNo ?? "";
-                        mssqlCom.Parameters.Add("@DEPONO", SqlDbType.VarChar, 3).Value = (object)LogoDepoNo ?? "";
+                        mssqlCom.Parameters.Add("@STOKNO", SqlDbType.VarChar, 50).Value = LogoStockNo ?? "";
+                        mssqlCom.Parameters.Add("@DEPONO", SqlDbType.VarChar, 3).Value = LogoDepoNo ?? "";
 
                         if (mssqlCom.ExecuteScalar() != null)
                         {
@@ -586,8 +585,8 @@ using Microsoft.Win32;
         public double GetSevkiyatHazirMiktar(string stockID, string depotID)
         {
             System.Collections.ArrayList Cp = new ArrayList();
-            AddParams_(Cp, "STOCKID", (object)(stockID ?? ""));
-            AddParams_(Cp, "DEPOTID", (object)(depotID ?? ""));
+            AddParams_(Cp, "STOCKID", stockID ?? "");
+            AddParams_(Cp, "DEPOTID", depotID ?? "");
             using (DataTable dt = GetDataTableForParams_("SELECT DI.STOCKID,SUM(DI.QUANTITY)AS QSUM FROM VE_PDELIVERY D,PDELIVERYITEM DI " +
                                                    " WHERE D.COMPANYID = DI.COMPANYID AND D.CPERIODID = DI.CPERIODID AND D.PDELIVERYID = DI.PDELIVERYID" +
                                                    " AND  D.DELIVERYSTATUS = 15076 AND DI.STOCKID = @STOCKID AND D.DEPOTIDEXIT= @DEPOTID AND D.COMPANYID=" + Companyid + " AND D.CPERIODID=" + Cperiodid + " GROUP BY D.DEPOTIDEXIT,DI.STOCKID", Cp))
@@ -685,7 +684,7 @@ using Microsoft.Win32;
         public bool TabloVarmi(string TableName)
         {
             System.Collections.ArrayList Cp = new ArrayList();
-            AddParams_(Cp, "TABLENAME", (object)(TableName ?? ""));
+            AddParams_(Cp, "TABLENAME", TableName ?? "");
             using (DataTable dt = GetDataTableForParams_("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @TABLENAME", Cp))
             {
                 if (dt == null) return false;

@@ -347,7 +347,6 @@ class lorvilioLibCe
                 if (NewTable) KeyField = new string[0];
                 bulkCopy.WriteToServer(dtServer);
                 ArrayList SqlParams = new ArrayList();
-                SqlParams.Clear();
                 CeAddParams(SqlParams, "LAST_REFRESH_DATE", SrvLib.GetDate());
                 CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = '" + tableName + "'", SqlParams);
                 SrvLib.HafizaTemizle();
@@ -550,7 +549,6 @@ class lorvilioLibCe
     public void AddColumn(DataTable tbl, String TableName, String FieldName, String FieldType, Int32 Identity ) 
     {         
         ArrayList SqlParams = new ArrayList();
-        SqlParams.Clear();
         CeAddParams(SqlParams, "NAME", TableName);
         CeAddParams(SqlParams, "LAST_REFRESH_DATE", SrvLib.StrToDateTime("01.01.1900"));
         CeUpdateTable("CESYSTABLES", SqlParams, "NAME = '" + TableName + "'");
@@ -598,9 +596,8 @@ class lorvilioLibCe
     
     public DataTable CeGetDataTableForParams(string sqlCommand, ArrayList SqlParams)
     {
-        CommandType commandType = CommandType.Text;
         DataSet ds = new DataSet();
-        SqlCeCommand dbCommand = CeCreateCommand(sqlCommand, commandType, SqlParams);
+        SqlCeCommand dbCommand = CeCreateCommand(sqlCommand, CommandType.Text, SqlParams);
         SqlCeDataAdapter sqlAdapter = new SqlCeDataAdapter();
         
         try
@@ -710,8 +707,7 @@ class lorvilioLibCe
              " order by b.colid"); // MSSQL
             TableName = TableName.Replace("VE_", "");
             Boolean TableExists = CeTabloVarmi(TableName);
-            Boolean IndexFlag = false;
-            IndexFlag = !TableExists;
+            Boolean IndexFlag = !TableExists;
             DataTable tbl = null;
             if (TableExists) tbl = CeGetDataTableForParams("SELECT * FROM " + TableName + " WHERE 0 = 1", null);
 
@@ -949,7 +945,6 @@ class lorvilioLibCe
                     else
                         RdaPull(TableName, "SELECT " + FieldList + " FROM  " + TableName, SourceTable, ServerTableWhere);
                     ArrayList RefreshParams = new ArrayList();
-                    RefreshParams.Clear();
                     CeAddParams(RefreshParams, "LAST_REFRESH_DATE", SrvLib.GetDate());
                     CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = '" + TableName + "'", RefreshParams);
                     return "";
