@@ -140,9 +140,9 @@ public partial class lorvilioLib
                         AddParams_(ParamList, "EDITDATE", GetDate());
                     }
                     if (VTableName == "STOCKCOUNT")
-                        VRootType = 325;//Stok Sayım Fişi
+                        VRootType = RL.StokSayim_325;//Stok Sayım Fişi
                     else if (VTableName == "STOCK")
-                        VRootType = 301;
+                        VRootType = RL.StokKarti_301;
                     else if (VTableName == "PUBLICRECEIPT")
                         VRootType = 852;//Adisyon Fişi
                     else if (VTableName == "ACT")
@@ -190,11 +190,11 @@ public partial class lorvilioLib
                         }
                         if (!PerakendeSatisProcCalistir)
                         {
-                            if (VRootType == 325 ||
-                                VRootType == 704 ||
-                                VRootType == 301 ||
-                                VRootType == 101 ||
-                                VRootType == 304)
+                            if (VRootType == RL.StokSayim_325 ||
+                                VRootType == RL.KasaOdemeBanka_704 ||
+                                VRootType == RL.StokKarti_301 ||
+                                VRootType == RL.SatisFatura_101 ||
+                                VRootType == RL.StokTransfer_304)
                             { 
                                 //Stokla İlgili Hareketler Yapılmaz.
                             }
@@ -223,11 +223,11 @@ public partial class lorvilioLib
 
                                 dsTemp = GetDataTable_("SELECT * FROM INVOICE WHERE " + CompanyWhere() + "  AND TRANSTYPE = " + VRootType + " AND RECEIPTID = " + yenikayit);
                                 RunCommand_("EXEC dbo.PERAKENDEFISIKAYDET " + Companyid + ", " + Cperiodid + ", " + yenikayit + ", 3553, 3519, 3519, 3551, 3553, 0", null);
-                                if (VRootType == 101)
+                                if (VRootType == RL.SatisFatura_101)
                                     KarmaKoliEntegrasyon(VRootType, yenikayit);
                             }
                         }
-                        else if (VRootType == 201 && !PerakendeSatisProcCalistir)
+                        else if (VRootType == RL.SatinalmaFatura_201 && !PerakendeSatisProcCalistir)
                         {
                             double KBTotal = 0;
                             double NTotal = 0;

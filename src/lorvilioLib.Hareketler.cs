@@ -162,7 +162,7 @@ public partial class lorvilioLib
     public bool SetTransTypeDebitCredit(int VRoot, string KartName, ref int VTransType, ref double VDebit, ref double VCredit, double Total)
     {
         if (Total == 0 || VRoot == 0) return false;
-        else if(VRoot==304)// STOKTRANSFER
+        else if(VRoot==RL.StokTransfer_304)// STOKTRANSFER
             return true;
         else if (VRoot == 852) // CARIISLEMLERI
         {
@@ -171,9 +171,9 @@ public partial class lorvilioLib
             VCredit = Total;
             return true;
         }
-        else if ((VRoot == 503 || VRoot == 511) && (KartName == "ACT" || KartName == "CASH"))
+        else if ((VRoot == RL.MusteriCekGiris_503 || VRoot == RL.MusteriSenetGiris_511) && (KartName == "ACT" || KartName == "CASH"))
         {
-            if (VRoot == 503)
+            if (VRoot == RL.MusteriCekGiris_503)
                 VTransType = 3514;
             else
                 VTransType = 3533;

@@ -155,7 +155,7 @@ public partial class lorvilioLib
 
             }
 
-            if (VRoot == 102 || VRoot == 101)
+            if (VRoot == RL.SatisIrsaliye_102 || VRoot == RL.SatisFatura_101)
                 if (panelDetayDosya.Columns.IndexOf("REZERVE6") >-1)
                 {
                     BETransTable = panelDetayDosya.Rows[i]["REZERVE6"].ToString();

@@ -57,10 +57,10 @@ public partial class lorvilioLib
             AddParams_(arraylist, "ACTID", nACTID);
             int nROOTID = GetTableMaxValue_("INVOICE", "RECEIPTID");
             AddParams_(arraylist, "RECEIPTID", nROOTID);
-            string ROOTRECEIPTNO = GetLastEvrakFisNo_(101, anReceiptType);
+            string ROOTRECEIPTNO = GetLastEvrakFisNo_(RL.SatisFatura_101, anReceiptType);
             AddParams_(arraylist, "RECEIPTNO", ROOTRECEIPTNO);
             AddParams_(arraylist, "TRANSDATE", GetDate());
-            AddParams_(arraylist, "TRANSTYPE", 101);
+            AddParams_(arraylist, "TRANSTYPE", RL.SatisFatura_101);
             AddParams_(arraylist, "INSERTDATE", System.DateTime.Now);
             AddParams_(arraylist, "STATUS", 2);
             AddParams_(arraylist, "CURRCODE", SystemDoviz);
@@ -280,7 +280,7 @@ public partial class lorvilioLib
                 anactTrans.DepotId = DepotID;
                 anactTrans.CurrDebit = anactTrans.Debit;
                 anactTrans.CurrCredit = anactTrans.Credit;
-                anactTrans.Root = 101;
+                anactTrans.Root = RL.SatisFatura_101;
                 anactTrans.RootId = nROOTID;
                 anactTrans.RootReceiptItemNo = 1;
                 anactTrans.RootReceiptNo = ROOTRECEIPTNO;
@@ -294,7 +294,7 @@ public partial class lorvilioLib
                     lorvilioLib.OrdersTrans tmpordersTrans = new OrdersTrans();
                     tmpordersTrans.ReceiptId = StrToInt(dss.Rows[j]["INSERTUSERID"].ToString());
                     tmpordersTrans.ItemNo = StrToInt(dss.Rows[j]["EDITUSERID"].ToString());
-                    tmpordersTrans.Root = 101;
+                    tmpordersTrans.Root = RL.SatisFatura_101;
                     tmpordersTrans.RootId = nROOTID;
                     tmpordersTrans.TransItemNo = StrToInt(dsTemp.Rows[0]["ITEMNO"].ToString()) + 1;
                     tmpordersTrans.RootReceiptNo = ROOTRECEIPTNO;
@@ -331,7 +331,7 @@ public partial class lorvilioLib
                     dsTemp = GetDataTable_("SELECT STATUS FROM ORDERSITEM WHERE " + CompPeriodWhere() + " AND RECEIPTID = " + tmpordersTrans.ReceiptId + " AND STATUS=2");
                     if (dsTemp.Rows.Count == 0)
                         RunCommand_("UPDATE ORDERS SET STATUS = 3 WHERE " + CompPeriodWhere() + " AND RECEIPTID=" + tmpordersTrans.ReceiptId, null);
-                    PaketStokHareketOlustur(dss.Rows[j], 101, nROOTID, ROOTRECEIPTNO, j + 1, StrToInt(dspaketList.Rows[0]["ACTID"].ToString()), DepotID, 3521, false);
+                    PaketStokHareketOlustur(dss.Rows[j], RL.SatisFatura_101, nROOTID, ROOTRECEIPTNO, j + 1, StrToInt(dspaketList.Rows[0]["ACTID"].ToString()), DepotID, 3521, false);
                     sqlParams.Clear();
                     AddParams_(sqlParams, "STOCKID", dss.Rows[j]["STOCKID"]);
                     RunCommand_("EXEC UPDATESTOCKALL " + Companyid + ", @STOCKID, 0", sqlParams);
@@ -347,7 +347,7 @@ public partial class lorvilioLib
                     AddParams_(arraylist, "COMPANYID", Companyid);
                     AddParams_(arraylist, "CPERIODID", Cperiodid);
                     AddParams_(arraylist, "RECEIPTID", deliveryID);
-                    AddParams_(arraylist, "ROOT", 101);
+                    AddParams_(arraylist, "ROOT", RL.SatisFatura_101);
                     AddParams_(arraylist, "ROOTID", nROOTID);
                     AddParams_(arraylist, "ROOTRECEIPTNO", nROOTID.ToString());
                     AddParams_(arraylist, "ROOTRECEIPTITEMNO", dsDeliveryItems.Rows[k]["ITEMNO"]);

@@ -33,10 +33,10 @@ using System.Collections;
                 AddParams_(p, "ACTID", actID);
                 int deliveryid = GetTableMaxValue_("DELIVERY", "RECEIPTID");
                 AddParams_(p, "RECEIPTID", deliveryid);
-                string fisno = GetLastEvrakFisNo_(102, ReceiptType);
+                string fisno = GetLastEvrakFisNo_(RL.SatisIrsaliye_102, ReceiptType);
                 AddParams_(p, "RECEIPTNO", fisno);
                 AddParams_(p, "TRANSDATE", GetDate());
-                AddParams_(p, "TRANSTYPE", 102);
+                AddParams_(p, "TRANSTYPE", RL.SatisIrsaliye_102);
                 AddParams_(p, "INSERTDATE", DateTime.Now);
                 AddParams_(p, "STATUS", 2);
                 AddParams_(p, "CURRCODE", SystemDoviz);
@@ -299,7 +299,7 @@ using System.Collections;
                         AddParams_(p, "COMPANYID", Companyid);
                         AddParams_(p, "CPERIODID", Cperiodid);
                         AddParams_(p, "RECEIPTID", pdeliveryID);
-                        AddParams_(p, "ROOT", 102);
+                        AddParams_(p, "ROOT", RL.SatisIrsaliye_102);
                         AddParams_(p, "ROOTID", deliveryid);
                         AddParams_(p, "ROOTRECEIPTNO", fisno);
                         AddParams_(p, "ROOTRECEIPTITEMNO", dtItems.Rows[a]["ITEMNO"]);
@@ -319,7 +319,7 @@ using System.Collections;
                         OrdersTrans ot = new OrdersTrans();
                         ot.ReceiptId = StrToInt(dtItems.Rows[a]["GLBALERTID"].ToString());
                         ot.ItemNo = StrToInt(dtItems.Rows[a]["EDITUSERID"].ToString());
-                        ot.Root = 102;
+                        ot.Root = RL.SatisIrsaliye_102;
                         ot.RootId = deliveryid;
                         ot.TransItemNo = StrToInt(dsTemp.Rows[0]["MAXTRANSITEMNO"].ToString()) + 1;
                         ot.RootReceiptNo = fisno;
@@ -362,10 +362,10 @@ using System.Collections;
                         if (dsTemp.Rows.Count == 0)
                             RunCommand_("UPDATE ORDERS SET STATUS = 3 WHERE " + CompPeriodWhere() + " AND RECEIPTID=" + ot.ReceiptId, null);
 
-                        PaketStokHareketOlustur(dtItems.Rows[a], 102, deliveryid, fisno, a + 1, actID, DepotID, 3521, false);
+                        PaketStokHareketOlustur(dtItems.Rows[a], RL.SatisIrsaliye_102, deliveryid, fisno, a + 1, actID, DepotID, 3521, false);
 
                         if (dtItems.Rows[a]["INSERTUSERID"].ToString() != "0")
-                            PaketStokLotsHareketOlusturur(dtItems.Rows[a], 102, deliveryid, fisno, a + 1, DepotID, 2);
+                            PaketStokLotsHareketOlusturur(dtItems.Rows[a], RL.SatisIrsaliye_102, deliveryid, fisno, a + 1, DepotID, 2);
 
                         sp.Clear();
                         AddParams_(sp, "STOCKID", dtItems.Rows[a]["STOCKID"]);

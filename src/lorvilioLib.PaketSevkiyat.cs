@@ -35,13 +35,13 @@ public partial class lorvilioLib
         st.TransDate = GetDate();
         st.TransType = ttype;
 
-        if (ttype == 3539)
+        if (ttype == (int)lorvilioEnumStokHareketKaynak.PaketCikis)
             st.Description = "paketleme no " + VRootReceiptNo;
         else if (ttype == 3521)
         {
-            if (VRoot == 102)
+            if (VRoot == RL.SatisIrsaliye_102)
                 st.Description = "irsaliye no " + VRootReceiptNo;
-            else if (VRoot == 101)
+            else if (VRoot == RL.SatisFatura_101)
                 st.Description = "fatura no " + VRootReceiptNo;
         }
         else

@@ -1467,7 +1467,7 @@ class lorvilioLibCe
             Giris = true;
         else if (VRoot == RL.SatisIadeFat_104)
             Giris = true;
-        else if (VRoot == 204)
+        else if (VRoot == RL.SatinalmaIadeFat_204)
             Giris = false;
 
         DataRow dr;
