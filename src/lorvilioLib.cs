@@ -122,7 +122,7 @@ using Microsoft.Win32;
             public int Cstype;
         }
 
-        #region (*1) Form Controller
+        #region Form Controller
         public SqlConnection dbGlobal = null; //Uygulamanın global ConnectionStinginde çalışmasını sağlar!
         public SqlConnection dbConnectCont = null;
 
@@ -228,7 +228,7 @@ using Microsoft.Win32;
 
 
 
-        #region (*2) Fonksiyonlar
+        #region Fonksiyonlar
         public double GetFiyat(int ActId, int StockId, int Root, int ReceiptType, ref string Isk1, ref string Isk2, ref string Isk3, ref string Isk4, ref string Isk5, ref string Isk6)
         {
             try

@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-// Job 1: settings files
+// Settings files
 public class AyarTests
 {
     [Fact]

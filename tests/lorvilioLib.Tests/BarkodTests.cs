@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 17: barcode rules
+// Barcode rules
 public class BarkodTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using System.IO;
 using System.IO.Ports;
 using Xunit;
 
-// Job 19: value conversion and formatting; job 20: passwords
+// Value conversion and formatting; passwords
 public class DonusumTests
 {
     [Fact]
@@ -98,7 +98,7 @@ public class DonusumTests
     }
 }
 
-// Job 21: log files; job 25: device helpers as written
+// Log files; device helpers as written
 public class LogVeCihazTests
 {
     [Fact]

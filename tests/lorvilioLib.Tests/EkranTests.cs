@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
-// Jobs 22-24 and 26-28: grids, progress and messages, form helpers, the ExcelToOrders screens
+// Grids, progress and messages, form helpers, the ExcelToOrders screens
 public class EkranTests
 {
     static DataTable FisDetay()

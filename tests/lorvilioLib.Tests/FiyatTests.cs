@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using Xunit;
 
-// Jobs 14 and 15 on the server: prices, costs and stock balances; job 7: mixed boxes priced by FIFO cost
+// Prices, costs and stock balances on the server; mixed boxes priced by FIFO cost
 [Collection("Sunucu")]
 public class FiyatTests
 {

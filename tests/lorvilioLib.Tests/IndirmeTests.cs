@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
-// Job 5: the server's data onto the handheld; and the jobs that read the local copy (14, 17, 18)
+// The server's data onto the handheld, and the lookups that read the local copy (prices, barcodes, local checks)
 [Collection("Sunucu")]
 public class IndirmeTests
 {

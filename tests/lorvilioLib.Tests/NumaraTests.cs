@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 9, the local half: document numbers on the handheld
+// Document numbers on the handheld
 public class NumaraTests
 {
     static lorvilioLib Kur()

@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Xunit;
 
-// Jobs 10-13 and 15 (LOGO balance): packages, their shipment, delivery note and invoice
+// Packages, their shipment (with the LOGO balance), delivery note and invoice
 [Collection("Sunucu")]
 public class PaketTests
 {

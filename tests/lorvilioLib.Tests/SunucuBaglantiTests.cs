@@ -4,7 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using Xunit;
 
-// Jobs 2, 3 and the server half of 9: connection, data access and numbering on the central server
+// Connection, data access and document numbers on the central server
 [Collection("Sunucu")]
 public class SunucuBaglantiTests
 {

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using Xunit;
 
-// Job 8: local postings on the handheld
+// Local postings on the handheld
 public class YerelHareketTests
 {
     static lorvilioLib Kur()

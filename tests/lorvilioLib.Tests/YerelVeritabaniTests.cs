@@ -4,7 +4,7 @@ using System.Data;
 using System.IO;
 using Xunit;
 
-// Job 4: the local handheld database (SQL Server Compact stand-in)
+// The local handheld database (SQL Server Compact stand-in)
 public class YerelVeritabaniTests
 {
     static lorvilioLib StokTablolu()

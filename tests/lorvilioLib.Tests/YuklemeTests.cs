@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using Xunit;
 
-// Jobs 6 and 7: handheld documents sent to the server, with the postings they trigger
+// Handheld documents sent to the server, with the postings they trigger
 [Collection("Sunucu")]
 public class YuklemeTests
 {
