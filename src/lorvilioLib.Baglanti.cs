@@ -14,7 +14,7 @@ using System.Text;
 
 public partial class lorvilioLib
 {
-    void AddCashTrans(lorvilioLib.CashTrans CashTrans_)
+    void AddCashTrans(CashTrans CashTrans_)
     {
         ArrayList Parameters_ = new ArrayList();
         AddParams_(Parameters_, "COMPANYID", Companyid);
@@ -46,7 +46,7 @@ public partial class lorvilioLib
         AddParams_(Parameters_, "CREDIT", CashTrans_.Credit);
     }
 
-    void AddExprevTrans(lorvilioLib.ExprevTrans ExprevTrans_)
+    void AddExprevTrans(ExprevTrans ExprevTrans_)
     {
         ArrayList Parameters_ = new ArrayList();
         AddParams_(Parameters_, "COMPANYID", Companyid);
@@ -78,7 +78,7 @@ public partial class lorvilioLib
         AddParams_(Parameters_, "CREDIT", ExprevTrans_.Credit);
     }
 
-    void AddCS(lorvilioLib.CS CS_)
+    void AddCS(CS CS_)
     {
 
         ArrayList Parameters_ = new ArrayList();
@@ -112,7 +112,7 @@ public partial class lorvilioLib
         InsertTable_(@"CS", Parameters_);
     }
 
-    void AddCSTrans(lorvilioLib.CSTrans CSTrans_)
+    void AddCSTrans(CSTrans CSTrans_)
     {
 
         ArrayList Parameters_ = new ArrayList();

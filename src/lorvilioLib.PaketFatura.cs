@@ -231,15 +231,15 @@ public partial class lorvilioLib
             try
             {
                 double tutar = 0, vatTutar = 0, isktoplami = 0, anToplam = 0;
-                DataRow ds = null;
+                DataRow dr = null;
                 for (int i = 0; i < dss.Rows.Count; i++)
                 {
-                    ds = dss.Rows[i];
-                    tutar += StrToFloat(ds["TOTAL"].ToString());
-                    if (ds["VATINOUT"].ToString() == "False")
-                        vatTutar += StrToFloat(ds["VATTOTAL"].ToString());
-                    isktoplami += StrToFloat(ds["DISCOUNTTOTAL"].ToString());
-                    anToplam += StrToFloat(ds["CURRTOTAL"].ToString());
+                    dr = dss.Rows[i];
+                    tutar += StrToFloat(dr["TOTAL"].ToString());
+                    if (dr["VATINOUT"].ToString() == "False")
+                        vatTutar += StrToFloat(dr["VATTOTAL"].ToString());
+                    isktoplami += StrToFloat(dr["DISCOUNTTOTAL"].ToString());
+                    anToplam += StrToFloat(dr["CURRTOTAL"].ToString());
                 }
                 arraylist.Clear();
                 AddParams_(arraylist, "VATSUM", vatTutar);
@@ -254,7 +254,7 @@ public partial class lorvilioLib
                 AddParams_(arraylist, "DISCOUNT2", discount2);
                 RunCommand_("UPDATE INVOICE SET VATSUM=@VATSUM,PRODUCTSUM=@PRODUCTSUM,DISCOUNTSUM=@DISCOUNTSUM,BREAKTOTAL=@BREAKTOTAL,CURRTOTAL=@CURRTOTAL,TOTAL=@TOTAL,DISCOUNTTOTAL1=@DISCOUNTTOTAL1,DISCOUNTTOTAL2=@DISCOUNTTOTAL2,DISCOUNT1=@DISCOUNT1,DISCOUNT2=@DISCOUNT2 WHERE " + CompPeriodWhere() + " AND RECEIPTID=" + nROOTID.ToString(), arraylist);
                 // Cari Hesap Hareket Kaydı
-                lorvilioLib.ActTrans anactTrans = new ActTrans();
+                ActTrans anactTrans = new ActTrans();
                 anactTrans.ActId = StrToInt(dspaketList.Rows[0]["ACTID"].ToString());
                 anactTrans.TransDate = GetDate();
                 anactTrans.TransType = 0;
@@ -287,11 +287,10 @@ public partial class lorvilioLib
                 AddActTrans(anactTrans);
                 for (int j = 0; j < dss.Rows.Count; j++)
                 {
-                    DataRow ds1 = dss.Rows[j];
                     arraylist.Clear();
                     AddParams_(arraylist, "RECEIPTID", dss.Rows[j]["INSERTUSERID"]);
                     dsTemp = GetDataTableForParams_("SELECT MAX(TRANSITEMNO) ITEMNO FROM ORDERSTRANS WHERE " + CompPeriodWhere() + " AND RECEIPTID = @RECEIPTID", arraylist);
-                    lorvilioLib.OrdersTrans tmpordersTrans = new OrdersTrans();
+                    OrdersTrans tmpordersTrans = new OrdersTrans();
                     tmpordersTrans.ReceiptId = StrToInt(dss.Rows[j]["INSERTUSERID"].ToString());
                     tmpordersTrans.ItemNo = StrToInt(dss.Rows[j]["EDITUSERID"].ToString());
                     tmpordersTrans.Root = RL.SatisFatura_101;
