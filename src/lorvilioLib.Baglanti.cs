@@ -150,7 +150,9 @@ public partial class lorvilioLib
         string rakam = "";
         int Root=0;
 
-        dsTemp = CeGetDataTable("SELECT RECEIPTNO, ROOT FROM DOCUMENTTYPE WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = " + VReceiptType);
+        ArrayList Parameters_ = new ArrayList();
+        CeAddParams(Parameters_, "DOCUMENTTYPEID", VReceiptType);
+        dsTemp = CeGetDataTableForParams("SELECT RECEIPTNO, ROOT FROM DOCUMENTTYPE WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = @DOCUMENTTYPEID", Parameters_);
         if (dsTemp.Rows.Count > 0)
         {
             Receiptno = dsTemp.Rows[0]["RECEIPTNO"].ToString();
@@ -159,7 +161,9 @@ public partial class lorvilioLib
 
         if (Receiptno == "")
         {
-            dsTemp = CeGetDataTable("SELECT PARAMVALUE FROM UPSYSPARAM WHERE " + CompPeriodWhere() + " AND PARAMNAME = 'RECEIPTNO_" + Root + "'");
+            ArrayList UpsysParams = new ArrayList();
+            CeAddParams(UpsysParams, "PARAMNAME", "RECEIPTNO_" + Root);
+            dsTemp = CeGetDataTableForParams("SELECT PARAMVALUE FROM UPSYSPARAM WHERE " + CompPeriodWhere() + " AND PARAMNAME = @PARAMNAME", UpsysParams);
             if (dsTemp.Rows.Count > 0)
                 Receiptno = dsTemp.Rows[0]["PARAMVALUE"].ToString();
         }
@@ -177,7 +181,8 @@ public partial class lorvilioLib
             Receiptno = "0" + Receiptno;
         Receiptno = NewReceiptno + Receiptno;
 
-        CeRunCommand("UPDATE DOCUMENTTYPE SET RECEIPTNO = '" + Receiptno.Replace("'", "''") + "' WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = " + VReceiptType, null);
+        CeAddParams(Parameters_, "RECEIPTNO", Receiptno);
+        CeRunCommand("UPDATE DOCUMENTTYPE SET RECEIPTNO = @RECEIPTNO WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = @DOCUMENTTYPEID", Parameters_);
         return Receiptno;
     }
 
@@ -190,14 +195,17 @@ public partial class lorvilioLib
         string rakam = "";
         bool muhasebeSistemi = false;
 
-        dsTemp = GetDataTable_("SELECT RECEIPTNO, ROOT FROM DOCUMENTTYPE WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = " + VReceiptType);
+        ArrayList Parameters_ = new ArrayList();
+        AddParams_(Parameters_, "DOCUMENTTYPEID", VReceiptType);
+        AddParams_(Parameters_, "PARAMNAME", "RECEIPTNO_" + Root);
+        dsTemp = GetDataTableForParams_("SELECT RECEIPTNO, ROOT FROM DOCUMENTTYPE WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = @DOCUMENTTYPEID", Parameters_);
         if (dsTemp != null)
             if (dsTemp.Rows.Count > 0)
                 Receiptno = dsTemp.Rows[0]["RECEIPTNO"].ToString();
 
         if (Receiptno == "")
         {
-            dsTemp = GetDataTable_("SELECT PARAMVALUE FROM UPSYSPARAM WHERE " + CompPeriodWhere() + " AND PARAMNAME = 'RECEIPTNO_" + Root + "'");
+            dsTemp = GetDataTableForParams_("SELECT PARAMVALUE FROM UPSYSPARAM WHERE " + CompPeriodWhere() + " AND PARAMNAME = @PARAMNAME", Parameters_);
             if (dsTemp.Rows.Count > 0)
             {
                 Receiptno = dsTemp.Rows[0]["PARAMVALUE"].ToString();
@@ -218,10 +226,11 @@ public partial class lorvilioLib
             Receiptno = "0" + Receiptno;
         Receiptno = NewReceiptno + Receiptno;
 
+        AddParams_(Parameters_, "RECEIPTNO", Receiptno);
         if (!muhasebeSistemi)
-            RunCommand_("UPDATE DOCUMENTTYPE SET RECEIPTNO = '" + Receiptno.Replace("'", "''") + "' WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = " + VReceiptType, null);
+            RunCommand_("UPDATE DOCUMENTTYPE SET RECEIPTNO = @RECEIPTNO WHERE " + CompanyWhere() + " AND DOCUMENTTYPEID = @DOCUMENTTYPEID", Parameters_);
         else
-            RunCommand_("UPDATE UPSYSPARAM SET PARAMVALUE = '" + Receiptno.Replace("'", "''") + "' WHERE " + CompPeriodWhere() + " AND PARAMNAME = 'RECEIPTNO_" + Root + "'", null);
+            RunCommand_("UPDATE UPSYSPARAM SET PARAMVALUE = @RECEIPTNO WHERE " + CompPeriodWhere() + " AND PARAMNAME = @PARAMNAME", Parameters_);
 
         return Receiptno;
     }
@@ -571,11 +580,13 @@ public partial class lorvilioLib
 
     public void SetServerPeriodID()
     {
-        dsTemp = GetDataTable_("SELECT COMPANYID FROM COMPANY WHERE PARENTID = " + Companyid);
+        ArrayList Parameters_ = new ArrayList();
+        AddParams_(Parameters_, "COMPANYID", Companyid);
+        dsTemp = GetDataTableForParams_("SELECT COMPANYID FROM COMPANY WHERE PARENTID = @COMPANYID", Parameters_);
         if (KayıtVarmi(dsTemp))
             Cperiodid = FieldToInt(dsTemp.Rows[0]["COMPANYID"]);
 
-        dsTemp = GetDataTable_("SELECT CURRCODE FROM COMPANY WHERE COMPANYID = " + Companyid);
+        dsTemp = GetDataTableForParams_("SELECT CURRCODE FROM COMPANY WHERE COMPANYID = @COMPANYID", Parameters_);
         if (KayıtVarmi(dsTemp))
             SystemDoviz = dsTemp.Rows[0]["CURRCODE"].ToString();
     }
@@ -583,11 +594,15 @@ public partial class lorvilioLib
     {
         if (CeLib.CeTabloVarmi("COMPANY"))
         {
-            dsTemp = CeGetDataTable("SELECT COMPANYID FROM COMPANY WHERE PARENTID = " + Companyid);
+            ArrayList Parameters_ = new ArrayList();
+            CeAddParams(Parameters_, "COMPANYID", Companyid);
+            dsTemp = CeGetDataTableForParams("SELECT COMPANYID FROM COMPANY WHERE PARENTID = @COMPANYID", Parameters_);
             if (KayıtVarmi(dsTemp))
                 Cperiodid = FieldToInt(dsTemp.Rows[0]["COMPANYID"]);
 
-            dsTemp = GetDataTable_("SELECT CURRCODE FROM COMPANY WHERE COMPANYID = " + Companyid);
+            ArrayList ServerParams = new ArrayList();
+            AddParams_(ServerParams, "COMPANYID", Companyid);
+            dsTemp = GetDataTableForParams_("SELECT CURRCODE FROM COMPANY WHERE COMPANYID = @COMPANYID", ServerParams);
             if (KayıtVarmi(dsTemp))
                 SystemDoviz = dsTemp.Rows[0]["CURRCODE"].ToString();
         }

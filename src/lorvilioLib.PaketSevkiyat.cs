@@ -93,8 +93,12 @@ public partial class lorvilioLib
 
             foreach (DataRow dr in dspaketList.Rows)
             {
-                DataTable dsSevkDel = GetDataTable_("SELECT * FROM VE_PDELIVERYPACK WHERE COMPANYID=" + Companyid +
-                    " AND CPERIODID=" + Cperiodid + " AND PPACKAGEID=" + dr["PPACKAGEID"].ToString() + "");
+                ArrayList SqlParams = new ArrayList();
+                AddParams_(SqlParams, "COMPANYID", Companyid);
+                AddParams_(SqlParams, "CPERIODID", Cperiodid);
+                AddParams_(SqlParams, "PPACKAGEID", dr["PPACKAGEID"]);
+                DataTable dsSevkDel = GetDataTableForParams_("SELECT * FROM VE_PDELIVERYPACK WHERE COMPANYID=@COMPANYID" +
+                    " AND CPERIODID=@CPERIODID AND PPACKAGEID=@PPACKAGEID", SqlParams);
                 if (dsSevkDel != null)
                 {
                     if (dsSevkDel.Rows.Count > 0)
@@ -109,14 +113,15 @@ public partial class lorvilioLib
                         RunCommand_("DELETE PDELIVERYPACK WHERE COMPANYID=" + Companyid + " AND CPERIODID=" + Cperiodid +
                             " AND PPACKAGEID=" + dr["PPACKAGEID"].ToString() + "", null);
 
+                        AddParams_(SqlParams, "PDELIVERYID", dsSevkDel.Rows[0]["PDELIVERYID"]);
                         RunCommand_("DECLARE @ITEMCOUNT INT " +
-                         " SELECT @ITEMCOUNT = COUNT(*) FROM PDELIVERYPACK WHERE PDELIVERYID=" + dsSevkDel.Rows[0]["PDELIVERYID"].ToString() +  
-                         " AND COMPANYID=" + Companyid +" AND CPERIODID=" + Cperiodid +
+                         " SELECT @ITEMCOUNT = COUNT(*) FROM PDELIVERYPACK WHERE PDELIVERYID=@PDELIVERYID" +  
+                         " AND COMPANYID=@COMPANYID AND CPERIODID=@CPERIODID" +
                          " IF @ITEMCOUNT=0 " +
                          " BEGIN " +
-                         " DELETE PDELIVERY WHERE PDELIVERYID=" + dsSevkDel.Rows[0]["PDELIVERYID"].ToString() +
-                         " AND COMPANYID=" + Companyid + " AND CPERIODID=" + Cperiodid + " END",
-                         null);
+                         " DELETE PDELIVERY WHERE PDELIVERYID=@PDELIVERYID" +
+                         " AND COMPANYID=@COMPANYID AND CPERIODID=@CPERIODID END",
+                         SqlParams);
                     }
                 }                
             }
@@ -155,8 +160,8 @@ public partial class lorvilioLib
                 AddParams_(ParamList, "INSERTDATE", DateTime.Now);
                 InsertTable_("PDELIVERYPACK", ParamList);
 
-                DataTable dsitem = GetDataTable_("SELECT ITEMNO,STOCKID,STOCKNO,QUANTITY,ORDERSID,ORDERSITEMNO,STOCKLOTSID FROM VE_PPACKAGEITEM WHERE " + CompPeriodWhere() +
-                    " AND PPACKAGEID=" + dr["PPACKAGEID"].ToString() + "");
+                DataTable dsitem = GetDataTableForParams_("SELECT ITEMNO,STOCKID,STOCKNO,QUANTITY,ORDERSID,ORDERSITEMNO,STOCKLOTSID FROM VE_PPACKAGEITEM WHERE " + CompPeriodWhere() +
+                    " AND PPACKAGEID=@PPACKAGEID", ParamList);
                 if (dsitem.Rows.Count > 0)
                 {
                     for (int i = 0; i < dsitem.Rows.Count; i++)
@@ -197,8 +202,9 @@ public partial class lorvilioLib
                     }
                 }
 
+                AddParams_(ParamList, "PPACKAGEID", dr["PPACKAGEID"]);
                 RunCommand_("UPDATE PPACKAGE SET STATUS=3 WHERE " + CompPeriodWhere() +                    
-                    " AND PPACKAGEID=" + dr["PPACKAGEID"].ToString() + "", null);
+                    " AND PPACKAGEID=@PPACKAGEID", ParamList);
             }
 
             return deliveryid;

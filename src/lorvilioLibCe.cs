@@ -308,7 +308,11 @@ class lorvilioLibCe
     {
         try
         {
-            dsTemp = SrvLib.CeGetDataTable("SELECT FORMID FROM AUTACCESS WHERE COMPANYID = " + SrvLib.Companyid + " AND USERID = " + SrvLib.UserId + " AND FORMID = 105  AND BUTTONID = " + TagNo);
+            ArrayList SqlParams = new ArrayList();
+            CeAddParams(SqlParams, "COMPANYID", SrvLib.Companyid);
+            CeAddParams(SqlParams, "USERID", SrvLib.UserId);
+            CeAddParams(SqlParams, "BUTTONID", TagNo);
+            dsTemp = SrvLib.CeGetDataTableForParams("SELECT FORMID FROM AUTACCESS WHERE COMPANYID = @COMPANYID AND USERID = @USERID AND FORMID = 105  AND BUTTONID = @BUTTONID", SqlParams);
             if (ShowMesaj)
                 if (dsTemp.Rows.Count > 0) SrvLib.MsgUyar("YETKİNİZ YOK !");
             return (dsTemp.Rows.Count == 0);
@@ -348,7 +352,8 @@ class lorvilioLibCe
                 bulkCopy.WriteToServer(dtServer);
                 ArrayList SqlParams = new ArrayList();
                 CeAddParams(SqlParams, "LAST_REFRESH_DATE", SrvLib.GetDate());
-                CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = '" + tableName + "'", SqlParams);
+                CeAddParams(SqlParams, "NAME", tableName);
+                CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = @NAME", SqlParams);
                 SrvLib.HafizaTemizle();
             }
             catch (Exception ex)
@@ -476,8 +481,12 @@ class lorvilioLibCe
     {
         try
         {
-            DataTable dtCEfields = CeGetDataTable("select COLUMN_NAME, CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.columns WHERE TABLE_NAME = '" + TableName + "' AND DATA_TYPE = 'NVARCHAR'");
-            DataTable dtMSSQLfields = SrvLib.GetDataTable_("SELECT b.name, b.length FROM SYSOBJECTS A, SYSCOLUMNS B where a.id = b.id and a.name = '" + TableName + "' and b.xtype = 231");
+            ArrayList SqlParams = new ArrayList();
+            CeAddParams(SqlParams, "TABLE_NAME", TableName);
+            ArrayList ServerParams = new ArrayList();
+            SrvLib.AddParams_(ServerParams, "NAME", TableName);
+            DataTable dtCEfields = CeGetDataTableForParams("select COLUMN_NAME, CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.columns WHERE TABLE_NAME = @TABLE_NAME AND DATA_TYPE = 'NVARCHAR'", SqlParams);
+            DataTable dtMSSQLfields = SrvLib.GetDataTableForParams_("SELECT b.name, b.length FROM SYSOBJECTS A, SYSCOLUMNS B where a.id = b.id and a.name = @NAME and b.xtype = 231", ServerParams);
             for (int i = 0; i < dtCEfields.Rows.Count; i++)
             {
                 for (int x = 0; x < dtMSSQLfields.Rows.Count; x++)
@@ -534,7 +543,9 @@ class lorvilioLibCe
  
     public bool CeTabloVarmi(String TableName)
     {
-        DataTable dt = CeGetDataTableForParams("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = '" + TableName + "'",null);
+        ArrayList SqlParams = new ArrayList();
+        CeAddParams(SqlParams, "TABLE_NAME", TableName);
+        DataTable dt = CeGetDataTableForParams("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @TABLE_NAME",SqlParams);
         if (dt == null) return false;
         return (dt.Rows.Count > 0);
     }
@@ -628,7 +639,9 @@ class lorvilioLibCe
 
     public void CeCreateIndex(String TableName)
     {
-        DataTable dtindex = SrvLib.GetDataTable_("select name, id, indid, status FROM sysindexes where id in (select id from sysobjects where name = '" + TableName + "') and groupid = 1 and name is not null");
+        ArrayList SqlParams = new ArrayList();
+        SrvLib.AddParams_(SqlParams, "NAME", TableName);
+        DataTable dtindex = SrvLib.GetDataTableForParams_("select name, id, indid, status FROM sysindexes where id in (select id from sysobjects where name = @NAME) and groupid = 1 and name is not null", SqlParams);
         DataTable dt;
         DataTable dtField = SrvLib.CeGetDataTable("select * from " + TableName + " where 0 = 1");
         string sSQL = "";
@@ -820,14 +833,15 @@ class lorvilioLibCe
         return sSQL;
     }
 
-    private String GetStockPriceLog(String ServerTableWhere)
+    private String GetStockPriceLog(String ServerTableWhere, ArrayList VSqlParam)
     {
-        return "SELECT A.COMPANYID, A.STOCKID, A.STOCKPRICETYPEID, (SELECT P.PRICE FROM STOCKPRICELOG P WHERE P.COMPANYID = " + SrvLib.Companyid +
+        SrvLib.AddParams_(VSqlParam, "COMPANYID", SrvLib.Companyid);
+        return "SELECT A.COMPANYID, A.STOCKID, A.STOCKPRICETYPEID, (SELECT P.PRICE FROM STOCKPRICELOG P WHERE P.COMPANYID = @COMPANYID" +
             " AND P.STOCKID = A.STOCKID AND P.STOCKPRICETYPEID = A.STOCKPRICETYPEID AND P.ITEMNO = MAX(A.ITEMNO)) PRICE " +
-            " FROM STOCKPRICELOG A, (SELECT STOCKID, STOCKPRICETYPEID, MAX(ITEMNO) ITEMNO FROM STOCKPRICELOG WHERE COMPANYID = " + SrvLib.Companyid + " " +
+            " FROM STOCKPRICELOG A, (SELECT STOCKID, STOCKPRICETYPEID, MAX(ITEMNO) ITEMNO FROM STOCKPRICELOG WHERE COMPANYID = @COMPANYID " +
             ServerTableWhere.Replace(" WHERE  COMPANYID = " + SrvLib.Companyid, "") +
             " GROUP BY STOCKID, STOCKPRICETYPEID ) B " +
-            " WHERE A.COMPANYID = " + SrvLib.Companyid + " AND A.STOCKID = B.STOCKID " +
+            " WHERE A.COMPANYID = @COMPANYID AND A.STOCKID = B.STOCKID " +
             " AND A.STOCKPRICETYPEID = B.STOCKPRICETYPEID " +
             " AND A.ITEMNO <> B.ITEMNO " +
             " GROUP BY A.COMPANYID, A.STOCKID, A.STOCKPRICETYPEID";
@@ -913,7 +927,9 @@ class lorvilioLibCe
             if (FieldList == "") FieldList = "*";
 
             // order the pages by the first index of the server table
-            dsTemp = SrvLib.GetDataTable_("select name, id, indid, status FROM sysindexes where id in (select id from sysobjects where name = '" + TableName + "') and groupid = 1 and name is not null");
+            ArrayList IndexParams = new ArrayList();
+            SrvLib.AddParams_(IndexParams, "NAME", TableName);
+            dsTemp = SrvLib.GetDataTableForParams_("select name, id, indid, status FROM sysindexes where id in (select id from sysobjects where name = @NAME) and groupid = 1 and name is not null", IndexParams);
             if (SrvLib.KayıtVarmi(dsTemp))
                 dsTemp = SrvLib.GetDataTable_("select b.name from sysindexkeys a, syscolumns b where a.id = b.id " +
                     " and a.colid = b.colid " +
@@ -946,7 +962,8 @@ class lorvilioLibCe
                         RdaPull(TableName, "SELECT " + FieldList + " FROM  " + TableName, SourceTable, ServerTableWhere);
                     ArrayList RefreshParams = new ArrayList();
                     CeAddParams(RefreshParams, "LAST_REFRESH_DATE", SrvLib.GetDate());
-                    CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = '" + TableName + "'", RefreshParams);
+                    CeAddParams(RefreshParams, "NAME", TableName);
+                    CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = @NAME", RefreshParams);
                     return "";
                 }
 
@@ -990,7 +1007,7 @@ class lorvilioLibCe
                     sSQL += "VE_" + TableName;
                 sSQL += ServerTableWhere + ") a WHERE row > " + Position + " and row <= " + (Position + PageSize);
                 if (TableName == "STOCKPRICELOG")
-                    sSQL = GetStockPriceLog(ServerTableWhere);
+                    sSQL = GetStockPriceLog(ServerTableWhere, VSqlParam);
                 Position += PageSize;
                 sSQL += " " + OrderBy;
                 dtServer = SrvLib.GetDataTableForParams_(sSQL, VSqlParam);
@@ -1127,7 +1144,8 @@ class lorvilioLibCe
                         }
                         RowParams.Clear();
                         CeAddParams(RowParams, "LAST_REFRESH_DATE", SrvLib.GetDate());
-                        CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = '" + TableName + "'", RowParams);
+                        CeAddParams(RowParams, "NAME", TableName);
+                        CeRunCommand("UPDATE CESYSTABLES SET LAST_REFRESH_DATE = @LAST_REFRESH_DATE WHERE NAME = @NAME", RowParams);
                         dtServer.Dispose();
                         dtLocal.Dispose();
                     }
