@@ -261,6 +261,14 @@ namespace TSqlStandIn
                     t.Insert(i + 1, new Tok(TokKind.Word, "FROM", true));
                 else if (w == "TOP" && i > 0)
                     Top(t, i);
+                else if ((w == "MAX" || w == "MIN" || w == "SUM" || w == "AVG" || w == "COUNT") && Next(t, i + 1, "(") && OuterAggregate(t, i))
+                {
+                    // an outer query's aggregate inside a subquery: SQLite takes it in its own scalar subquery
+                    int close = Close(t, i + 1);
+                    t.Insert(close + 1, new Tok(TokKind.Sym, ")", false));
+                    t.InsertRange(i, new[] { new Tok(TokKind.Sym, "(", k.Space), new Tok(TokKind.Word, "SELECT", false) });
+                    i += 2;
+                }
             }
             for (int i = 1; i + 1 < t.Count; i++)
                 if (t[i].Is("+") && (t[i - 1].Kind == TokKind.Str || t[i + 1].Kind == TokKind.Str || (t[i - 1].Is(")") && IsStringCall(t, i - 1))))
@@ -281,6 +289,25 @@ namespace TSqlStandIn
         static bool ContainsText(List<Tok> t, int from, int to)
         {
             for (int j = from; j <= to; j++) if (t[j].Is("TEXT")) return true;
+            return false;
+        }
+
+        // True where the aggregate at i takes a column of an alias that its enclosing subquery does not declare.
+        static bool OuterAggregate(List<Tok> t, int i)
+        {
+            if (!(i + 3 < t.Count && t[i + 2].Kind == TokKind.Word && t[i + 3].Is("."))) return false;
+            int depth = 0;
+            for (int open = i - 1; open >= 0; open--)
+            {
+                if (t[open].Is(")")) depth++;
+                else if (t[open].Is("(") && depth > 0) depth--;
+                else if (t[open].Is("(") && Next(t, open + 1, "SELECT"))
+                {
+                    for (int j = open; j <= Close(t, open); j++)
+                        if (t[j].Is(t[i + 2].Text) && !Next(t, j + 1, ".")) return false;
+                    return true;
+                }
+            }
             return false;
         }
 
